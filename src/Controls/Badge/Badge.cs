@@ -1,0 +1,41 @@
+using Xamarin.CommunityToolkit.UI.Views;
+using Xamarin.Forms;
+
+namespace CaltaNia.Controls.Badge
+{
+    public partial class Badge : ContentView
+    {
+        #region Text
+
+        /// <summary>
+        /// One-way by default; the value is copied into the inner BadgeView.
+        /// </summary>
+        public static BindableProperty TextProperty = BindableProperty.Create(
+            propertyName: nameof(Text),
+            returnType: typeof(string),
+            declaringType: typeof(Badge),
+            defaultValue: null,
+            defaultBindingMode: BindingMode.OneWay,
+            propertyChanged: HandleTextPropertyChanged);
+
+        private static void HandleTextPropertyChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+            var self = (Badge)bindable;
+
+            // A null value does not match the pattern, so clearing Text leaves the previous badge
+            // text showing.
+            if (newValue is string text)
+            {
+                self.BadgeView.Text = text;
+            }
+        }
+
+        public string Text
+        {
+            get { return (string)GetValue(TextProperty); }
+            set { SetValue(TextProperty, value); }
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,19 @@
+using Prism.Mvvm;
+
+namespace CaltaNia.Models
+{
+    /// <summary>
+    /// Tier percentages and the gauge limits for each tier.
+    /// </summary>
+    public class GaugeModel : BindableBase
+    {
+        public string SilverPersent { get; set; }
+        public string GoldPersent { get; set; }
+        public string PlatinumPersent { get; set; }
+
+        public double CurrentValue { get; set; }
+        public double SilverMax { get; set; }
+        public double GoldMax { get; set; }
+        public double PlatinumMax { get; set; }
+    }
+}

@@ -1,0 +1,106 @@
+namespace CaltaNia.ViewModels
+{
+    using MonkeyCache.FileStore;
+    using Newtonsoft.Json;
+    using Prism.Commands;
+    using Prism.Navigation;
+    using Prism.Services.Dialogs;
+    using System;
+    using CaltaNia.Extensions;
+    using CaltaNia.Interfaces.ServicesInterfaces;
+    using CaltaNia.Models;
+    using CaltaNia.Services.Interfaces;
+
+    /// <summary>
+    /// Dialog that revokes the token carried in the cached "PayloadData" push payload; the payload
+    /// is read once, when the view model is built.
+    /// </summary>
+    public class PushCloseSessionViewModel : ViewModelBase, IDialogAware
+    {
+        private DelegateCommand buyTicketCommand;
+        private PayloadData payloadData;
+        private readonly INavigationService navigationService;
+        private IApiService apiService;
+
+        public PushCloseSessionViewModel(INavigationService navigationService, IApiService apiService)
+        : base(navigationService, apiService)
+        {
+            this.navigationService = navigationService;
+            this.apiService = apiService;
+            // Null when nothing is cached or the cached entry has expired after its one-day
+            // lifetime.
+            payloadData = Barrel.Current.Get<PayloadData>("PayloadData");
+
+            CloseCommand = new DelegateCommand(() =>
+            {
+                IsBusy = true;
+                try
+                {
+                    RequestClose(null);
+                }
+                catch (Exception e)
+                {
+                    e.RecordException();
+                }
+                finally
+                {
+                    IsBusy = false;
+                }
+            });
+        }
+
+        public DelegateCommand BuyTicketCommand =>
+            buyTicketCommand ?? (buyTicketCommand = new DelegateCommand(OnBuyTicketCommand));
+
+        /// <summary>
+        /// Async void: an exception thrown after an await is not caught here, because there is no
+        /// catch block.
+        /// </summary>
+        private async void OnBuyTicketCommand()
+        {
+            IsBusy = true;
+            try
+            {
+                if (payloadData != null)
+                {
+                    await apiService.AuthService().RevokeToken(payloadData.RevokeToken);
+                }
+
+                // Runs even when payloadData is null, so a missing payload throws here and the
+                // dialog never closes.
+                payloadData.RevokeToken = null;
+                // Writes the payload back without the token, so a later dialog does not revoke it
+                // again; the entry lasts one more day.
+                Barrel.Current.Add("PayloadData", payloadData, TimeSpan.FromDays(1));
+                RequestClose(null);
+            }
+            finally
+            {
+                IsBusy = false;
+            }
+        }
+
+        public DelegateCommand CloseCommand { get; set; }
+
+        public bool CanCloseDialog()
+        {
+            return true;
+        }
+
+        /// <summary>
+        /// Clears the token on every close, including CloseCommand, so the same payload never
+        /// triggers a revoke twice.
+        /// </summary>
+        public void OnDialogClosed()
+        {
+            payloadData.RevokeToken = null;
+            Barrel.Current.Add("PayloadData", payloadData, TimeSpan.FromDays(1));
+        }
+
+        public void OnDialogOpened(IDialogParameters parameters)
+        {
+        }
+
+        public event Action<IDialogParameters> RequestClose;
+    }
+}

@@ -1,0 +1,9 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace CaltaNia.Views
+{
+    public partial class PrimaryPage : ContentView
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using Xamarin.Forms;
+
+
+namespace CaltaNia.Views
+{
+    public partial class SeasonTicketDetailPage : ContentPage
+    {
+    }
+}
