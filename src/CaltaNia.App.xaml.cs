@@ -10,9 +10,12 @@ namespace CaltaNia {
     using Prism.Events;
     using Xamarin.Forms.Svg;
     using CaltaNia.Views;
+    using CaltaNia.Views.HelperView;
     using CaltaNia.ViewModels;
+    using CaltaNia.Helpers;
+    using CaltaNia.Services;
+    using CaltaNia.Services.Interfaces;
     using MonkeyCache.FileStore;
-    using Essential.Interfaces;
     using CaltaNia.Interfaces;
     using CaltaNia.Extensions;
     using YandexMetricaPCL;
@@ -47,6 +50,21 @@ namespace CaltaNia {
 
         public App(IPlatformInitializer initializer) : base(initializer)
         {
+        }
+
+        protected override void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            containerRegistry.Register<IApiOptions, ApiOptions>();
+            containerRegistry.Register<IRestQuery, RestService>();
+            containerRegistry.Register<IApiService, ApiService>();
+
+            containerRegistry.RegisterForNavigation<OnBoardingPage>();
+            containerRegistry.RegisterForNavigation<LoginPage>();
+            // The view sits in Views.HelperView, outside the naming rule, so its view model is named.
+            containerRegistry.RegisterForNavigation<LoadingPage, LoadingPageViewModel>();
+
+            containerRegistry.RegisterDialog<PushCloseSessionView>();
+            containerRegistry.RegisterDialog<PushImageView>();
         }
 
         protected override void OnInitialized() {

@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using Xamanimation;
 using CaltaNia.Extensions;
 using Xamarin.Forms;
 

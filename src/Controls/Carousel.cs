@@ -96,7 +96,7 @@ namespace CaltaNia.Controls
                     if (position < ItemsSource.Cast<object>().Count() 
                         && position >= 0)
                     {
-                        ScrollTo(position: position);
+                        ScrollTo(position);
                         PreviousPosition = position;
                     }
                 }

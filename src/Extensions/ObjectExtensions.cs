@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
 using JWT;
+using JWT.Serializers;
 using Newtonsoft.Json;
 using CaltaNia.Helpers;
 using Xamarin.Forms.GoogleMaps;
@@ -213,7 +214,7 @@ namespace CaltaNia.Extensions
             {
                 // Only the payload is decoded and the signature is not checked. Every claim is
                 // read as a string.
-                var dict = JsonWebToken.DecodeToObject<Dictionary<string, string>>(TokenApi, null, verify: false);
+                var dict = new JwtDecoder(new JsonNetSerializer(), new JwtBase64UrlEncoder()).DecodeToObject<Dictionary<string, string>>(TokenApi);
                 result = dict.ContainsKey(tkey) ? dict[tkey] : null;
             }
 

@@ -9,7 +9,7 @@ namespace CaltaNia.Helpers
         /// Returns the first Description attribute on the member, or the member name when it has
         /// none.
         /// </summary>
-        public static string GetDescription(this Enum enumElement)
+        public static string GetDescription(this System.Enum enumElement)
         {
             var type = enumElement.GetType();
             // For a value not defined in the enum, ToString gives a number, no member matches, and

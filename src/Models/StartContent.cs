@@ -1,7 +1,6 @@
 using Prism.Ioc;
 using System;
 using System.Text.Json.Serialization;
-using CaltaNia.Services.Implementation;
 using Xamarin.Essentials;
 
 namespace CaltaNia.Models

@@ -6,7 +6,6 @@ using System;
 using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
-using CaltaNia.Dialogs.EventArgs;
 using CaltaNia.Extensions;
 using CaltaNia.Helpers;
 using CaltaNia.Models;

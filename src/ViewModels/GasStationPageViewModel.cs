@@ -14,7 +14,6 @@ using CaltaNia.Interfaces;
 using CaltaNia.Models;
 using CaltaNia.Services.Interfaces;
 using Xamarin.Essentials;
-using Xamarin.Essentials.Interfaces;
 using Xamarin.Forms;
 using Xamarin.Forms.GoogleMaps;
 using Xamarin.Forms.GoogleMaps.Bindings;

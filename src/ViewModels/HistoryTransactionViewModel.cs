@@ -9,7 +9,6 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Svg;
 
-using CaltaNia.DataServices;
 using CaltaNia.Extensions;
 using CaltaNia.Helpers;
 using CaltaNia.Interfaces;

@@ -3,7 +3,6 @@ using Prism.Navigation;
 using Prism.Services;
 using System;
 using System.Threading.Tasks;
-using CaltaNia.Common;
 using CaltaNia.Extensions;
 using System.Linq;
 using System.Runtime.CompilerServices;

@@ -7,7 +7,6 @@ using System.Collections.ObjectModel;
 using CaltaNia.Interfaces;
 using System.Threading.Tasks;
 using CaltaNia.Extensions;
-using YandexMetrica;
 using CaltaNia.Events;
 using CaltaNia.Services.Interfaces;
 using CaltaNia.Helpers;

@@ -7,7 +7,6 @@ namespace CaltaNia.ViewModels
     using Prism.Services.Dialogs;
     using System;
     using CaltaNia.Extensions;
-    using CaltaNia.Interfaces.ServicesInterfaces;
     using CaltaNia.Models;
     using CaltaNia.Services.Interfaces;
 

@@ -8,7 +8,6 @@ namespace CaltaNia.ViewModels
     using System;
     using CaltaNia.Extensions;
     using CaltaNia.Helpers;
-    using CaltaNia.Interfaces.ServicesInterfaces;
     using CaltaNia.Models;
     using CaltaNia.Services.Interfaces;
     using Xamarin.Essentials;

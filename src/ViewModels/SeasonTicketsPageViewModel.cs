@@ -13,7 +13,6 @@ using CaltaNia.Extensions;
 using CaltaNia.Helpers;
 using CaltaNia.Interfaces;
 using CaltaNia.Models;
-using CaltaNia.Services.API.Interfaces;
 using CaltaNia.Services.Interfaces;
 using Xamarin.Forms;
 

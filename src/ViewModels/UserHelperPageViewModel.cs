@@ -9,7 +9,6 @@ using CaltaNia.Helpers;
 using CaltaNia.Interfaces;
 using CaltaNia.Resources;
 using CaltaNia.Services.Interfaces;
-using CaltaNia.Validations;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 

@@ -1,5 +1,4 @@
 using CaltaNia.Controls;
-using CaltaNia.ViewModels.GasStation;
 using Xamarin.Forms;
 
 namespace CaltaNia.Views

@@ -1,9 +1,7 @@
 using CaltaNia.Resources;
-using CaltaNia.Utils;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Syncfusion.SfComboBox.XForms;
 using CaltaNia.Models;
 using Xamarin.Essentials;
 using ZXing.Net.Mobile.Forms;

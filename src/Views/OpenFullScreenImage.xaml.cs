@@ -1,5 +1,4 @@
 using Prism.Events;
-using Prism.AppModel;
 using Prism.Navigation;
 using Prism.Services;
 using Xamarin.Forms;

@@ -3,10 +3,7 @@ using System.Collections.Generic;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static CaltaNia.Utils.Constants;
-using CaltaNia.Utils;
 using CaltaNia.Extensions;
-using CaltaNia.Controls.Inputs;
 
 namespace CaltaNia.Views
 {

@@ -1,4 +1,3 @@
-using CaltaNia.Services.Implementations;
 
 namespace CaltaNia.Services.Interfaces
 {

@@ -1,0 +1,10 @@
+namespace CaltaNia.Enum
+{
+    /// <summary>
+    /// Animation drawn by BusyIndicator.
+    /// </summary>
+    public enum AnimationTypes
+    {
+        Ball
+    }
+}

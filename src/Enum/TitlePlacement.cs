@@ -1,0 +1,10 @@
+namespace CaltaNia.Enum
+{
+    /// <summary>
+    /// Where BusyIndicator puts its title.
+    /// </summary>
+    public enum TitlePlacement
+    {
+        Bottom
+    }
+}

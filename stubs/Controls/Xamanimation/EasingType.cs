@@ -1,0 +1,8 @@
+// Stand-in for Xamanimation's EasingType: the easing curve an animation names.
+namespace Xamanimation
+{
+    public enum EasingType
+    {
+        CubicInOut
+    }
+}

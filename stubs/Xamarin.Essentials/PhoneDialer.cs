@@ -1,0 +1,13 @@
+// Stand-in for Xamarin.Essentials.PhoneDialer: prints the number the phone would dial.
+using System;
+
+namespace Xamarin.Essentials
+{
+    public static class PhoneDialer
+    {
+        public static void Open(string number)
+        {
+            Console.WriteLine($"[device] dial: {number}");
+        }
+    }
+}

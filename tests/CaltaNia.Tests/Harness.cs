@@ -1,0 +1,58 @@
+using System;
+using System.IO;
+using System.Linq;
+using CaltaNia.Backend;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace CaltaNia.Tests
+{
+    /// <summary>
+    /// One phone with an empty data folder, against a fresh backend on a free loopback port.
+    /// </summary>
+    public sealed class Harness : IDisposable
+    {
+        readonly WebApplication backend;
+        public string Home { get; } = Path.Combine(Path.GetTempPath(), "caltania-test-" + Guid.NewGuid().ToString("N"));
+        public BackendState State { get; }
+        public Phone.Phone Phone { get; private set; }
+        public string Screen { get; private set; }
+
+        public Harness()
+        {
+            Environment.SetEnvironmentVariable("CALTANIA_HOME", Home);
+            backend = BackendServer.Create(new[] { "--urls", "http://127.0.0.1:0" });
+            backend.StartAsync().GetAwaiter().GetResult();
+            State = backend.Services.GetRequiredService<BackendState>();
+        }
+
+        public string Url => backend.Urls.First();
+
+        /// <summary>
+        /// Starts the app as the phone's launcher does, on the data folder kept so far.
+        /// </summary>
+        public string Start()
+        {
+            Phone = new Phone.Phone(Url);
+            return Screen = Phone.Start();
+        }
+
+        public string Do(params string[] commands)
+        {
+            foreach (var command in commands)
+                Screen = Phone.Run(command);
+            return Screen;
+        }
+
+        public void Dispose()
+        {
+            // The phone made this thread its main thread; the backend must not wait on that queue.
+            System.Threading.SynchronizationContext.SetSynchronizationContext(null);
+            backend.StopAsync().GetAwaiter().GetResult();
+            try { Directory.Delete(Home, true); } catch (IOException) { }
+        }
+    }
+}
