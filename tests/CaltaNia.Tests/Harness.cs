@@ -40,6 +40,17 @@ namespace CaltaNia.Tests
             return Screen = Phone.Start();
         }
 
+        /// <summary>
+        /// Starts the app and signs in with the code the backend sent to that phone by SMS.
+        /// </summary>
+        public string Login(string phone = "79990000001")
+        {
+            if (Start().Contains("=== OnBoardingPage"))
+                Do("tap Пропустить");
+            Do("type PhoneEntry " + phone, "tap Войти", "tap Код по SMS");
+            return Do("type Entry " + State.Codes[phone]);
+        }
+
         public string Do(params string[] commands)
         {
             foreach (var command in commands)
