@@ -60,6 +60,7 @@ namespace CaltaNia {
 
             containerRegistry.RegisterForNavigation<OnBoardingPage>();
             containerRegistry.RegisterForNavigation<LoginPage>();
+            containerRegistry.RegisterForNavigation<AccountPage>();
             // The view sits in Views.HelperView, outside the naming rule, so its view model is named.
             containerRegistry.RegisterForNavigation<LoadingPage, LoadingPageViewModel>();
 

@@ -97,7 +97,7 @@ namespace CaltaNia.Services
                 new KeyValuePair<string, string>("refreshToken", token)
             });
             return RestQuery.ExecuteAsync<bool>(ApiPath.Token.RevokeToken, System.Net.Http.HttpMethod.Delete, content,
-                false, null, false, 2);
+                true, null, false, 2);
         }
 
         /// <summary>

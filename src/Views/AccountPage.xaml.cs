@@ -3,6 +3,7 @@ using Xamarin.Forms.Xaml;
 
 namespace CaltaNia.Views
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AccountPage : ContentPage
     {
         /// <summary>

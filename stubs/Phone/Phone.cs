@@ -106,11 +106,9 @@ namespace CaltaNia.Phone
         /// </summary>
         public string Settle()
         {
-            for (int i = 0; i < 3; i++)
-            {
-                Main.Pump(TimeSpan.FromSeconds(20), TimeSpan.FromMilliseconds(300));
-                Screen.Update();
-            }
+            do
+                Main.Pump(TimeSpan.FromSeconds(20), TimeSpan.FromMilliseconds(250));
+            while (Screen.Update());
             return Screen.Render();
         }
     }

@@ -71,9 +71,9 @@ namespace CaltaNia.Phone
 
         /// <summary>
         /// Does what the platform does once things settle: pages get their platform and the page
-        /// that came on top hears Appearing.
+        /// that came on top hears Appearing. Tells whether another page came on top.
         /// </summary>
-        public void Update()
+        public bool Update()
         {
             var stack = Stack();
             foreach (var page in stack)
@@ -81,11 +81,12 @@ namespace CaltaNia.Phone
                     page.IsPlatformEnabled = true;
             var top = stack.Count == 0 ? null : Visible(stack[stack.Count - 1]);
             if (top == shown)
-                return;
+                return false;
             var previous = shown;
             shown = top;
             previous?.SendDisappearing();
             top?.SendAppearing();
+            return true;
         }
 
         public string Render()
@@ -95,7 +96,11 @@ namespace CaltaNia.Phone
             var stack = Stack();
             if (stack.Count == 0)
                 lines.Add("(no page)");
-            for (int i = 0; i < stack.Count; i++)
+            // Pages covered by another page are not seen; a dialog lets the page under it show.
+            int first = stack.Count - 1;
+            while (first > 0 && IsDialog(stack[first]))
+                first--;
+            for (int i = Math.Max(first, 0); i < stack.Count; i++)
             {
                 var page = Visible(stack[i]);
                 // Only the page on top takes touches; the ones under it are printed for context.
@@ -123,12 +128,20 @@ namespace CaltaNia.Phone
             return string.Join(Environment.NewLine, lines);
         }
 
+        /// <summary>
+        /// A dialog is shown in a host page whose content holds the dialog view.
+        /// </summary>
+        static View DialogView(Page page) =>
+            page is ContentPage host && host.Content is AbsoluteLayout layout && layout.Children.Count > 1
+                && layout.Children[1] is ContentView frame ? frame.Content : null;
+
+        static bool IsDialog(Page page) => DialogView(page) != null;
+
         static string PageName(Page page)
         {
-            // A dialog is shown in a host page whose content holds the dialog view.
-            if (page is ContentPage host && host.Content is AbsoluteLayout layout && layout.Children.Count > 1
-                && layout.Children[1] is ContentView frame && frame.Content != null)
-                return frame.Content.GetType().Name + " (dialog)";
+            var dialog = DialogView(page);
+            if (dialog != null)
+                return dialog.GetType().Name + " (dialog)";
             return page.GetType().Name + (string.IsNullOrEmpty(page.Title) ? "" : ": " + page.Title);
         }
 
@@ -172,6 +185,10 @@ namespace CaltaNia.Phone
                     var placeholder = input is Entry entry ? entry.Placeholder : (input as Editor)?.Placeholder;
                     lines.Add(indent + "<" + (Name(input) ?? placeholder ?? "entry") + ": "
                         + (string.IsNullOrEmpty(value) ? "(" + placeholder + ")" : (input is Entry e && e.IsPassword ? "***" : value)) + ">");
+                    return;
+                case Picker picker:
+                    lines.Add(indent + "<" + (Name(picker) ?? picker.Title ?? "picker") + ": "
+                        + (picker.SelectedItem?.ToString() ?? "(" + picker.Title + ")") + "> choose: " + string.Join(", ", picker.Items));
                     return;
                 case Switch toggle:
                     lines.Add(indent + "(" + (toggle.IsToggled ? "on" : "off") + " " + (Name(toggle) ?? "switch") + ")");
@@ -430,21 +447,31 @@ namespace CaltaNia.Phone
                 return false;
             var input = Inputs(Visible(stack[stack.Count - 1])).FirstOrDefault(i =>
                 string.Equals(Name(i), name, StringComparison.OrdinalIgnoreCase)
-                || string.Equals((i as Entry)?.Placeholder ?? (i as Editor)?.Placeholder, name, StringComparison.OrdinalIgnoreCase));
-            if (input == null)
-                return false;
-            input.Focus();
-            input.Text = text;
-            (input as Entry)?.SendCompleted();
-            return true;
+                || string.Equals((i as Entry)?.Placeholder ?? (i as Editor)?.Placeholder ?? (i as Picker)?.Title, name, StringComparison.OrdinalIgnoreCase));
+            switch (input)
+            {
+                case Picker picker:
+                    var index = picker.Items.IndexOf(text);
+                    if (index < 0)
+                        return false;
+                    picker.SelectedIndex = index;
+                    return true;
+                case InputView entry:
+                    entry.Focus();
+                    entry.Text = text;
+                    (entry as Entry)?.SendCompleted();
+                    return true;
+                default:
+                    return false;
+            }
         }
 
-        IEnumerable<InputView> Inputs(Element element)
+        IEnumerable<View> Inputs(Element element)
         {
             if (element is VisualElement visual && !visual.IsVisible)
                 yield break;
-            if (element is InputView input)
-                yield return input;
+            if (element is InputView || element is Picker)
+                yield return (View)element;
             IEnumerable<Element> children = ((IElementController)element).LogicalChildren;
             if (element is ItemsView items)
                 children = Items(items).Select(i => Realize(items, i));
