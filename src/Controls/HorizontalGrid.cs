@@ -141,7 +141,7 @@ namespace CaltaNia.Controls
         static void OnSelectedItemPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
             HorizontalGrid gl = (HorizontalGrid)bindable;
-            if (gl.ItemsSource == null || gl.ItemsSource.Count() == 0)
+            if (gl.ItemsSource == null || gl.ItemsSource.Cast<object>().Count() == 0)
                 return;
 
             if (newValue != oldValue)
@@ -151,9 +151,9 @@ namespace CaltaNia.Controls
                 // item.
                 int currentIndex = 0;
                 int currentSelectedIndex = 0;
-                for (int i = 0; i < gl.ItemsSource.Count(); i++)
+                for (int i = 0; i < gl.ItemsSource.Cast<object>().Count(); i++)
                 {
-                    var item = gl.ItemsSource.ElementAt(i);
+                    var item = gl.ItemsSource.Cast<object>().ElementAt(i);
 
                     DataTemplate dataTemplate = gl.ItemTemplate as DataTemplate;
                     if (dataTemplate != null && item != null)

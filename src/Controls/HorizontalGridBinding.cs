@@ -132,15 +132,15 @@ namespace CaltaNia.Controls
         static void OnSelectedItemPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
             HorizontalGridBinding gl = (HorizontalGridBinding)bindable;
-            if (gl.ItemsSource == null || gl.ItemsSource.Count() == 0)
+            if (gl.ItemsSource == null || gl.ItemsSource.Cast<object>().Count() == 0)
                 return;
 
             if (newValue != oldValue)
             {
                 int currentIndex = 0;
-                for (int i = 0; i < gl.ItemsSource.Count(); i++)
+                for (int i = 0; i < gl.ItemsSource.Cast<object>().Count(); i++)
                 {
-                    var item = gl.ItemsSource.ElementAt(i);
+                    var item = gl.ItemsSource.Cast<object>().ElementAt(i);
                     View view = gl.ItemTemplateView.Invoke(item);
 
                     View tappableView = null;

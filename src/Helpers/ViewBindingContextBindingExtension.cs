@@ -2,6 +2,7 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
+using Xamarin.Forms.Xaml.Internals;
 
 namespace CaltaNia.Helpers
 {
@@ -29,7 +30,7 @@ namespace CaltaNia.Helpers
             if (targetObject == null)
                 return null;
 
-            var namescopeProvider = (INameScopeProvider)serviceProvider.GetService(typeof(INameScopeProvider));
+            var namescopeProvider = (NameScopeProvider)serviceProvider.GetService(typeof(NameScopeProvider));
             if(namescopeProvider == null)
             {
                 throw new ArgumentException($"INameScopeProvider not found in servive provider");

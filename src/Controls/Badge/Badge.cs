@@ -5,6 +5,11 @@ namespace CaltaNia.Controls.Badge
 {
     public partial class Badge : ContentView
     {
+        public Badge()
+        {
+            InitializeComponent();
+        }
+
         #region Text
 
         /// <summary>
