@@ -62,6 +62,9 @@ namespace CaltaNia {
             containerRegistry.RegisterForNavigation<LoginPage>();
             // The view sits in Views.HelperView, outside the naming rule, so its view model is named.
             containerRegistry.RegisterForNavigation<LoadingPage, LoadingPageViewModel>();
+            containerRegistry.RegisterForNavigation<SearchGasStationPage>();
+            containerRegistry.RegisterForNavigation<FilterGasStationPage>();
+            containerRegistry.RegisterForNavigation<DetailGasStation>();
 
             containerRegistry.RegisterDialog<PushCloseSessionView>();
             containerRegistry.RegisterDialog<PushImageView>();
