@@ -63,6 +63,9 @@ namespace CaltaNia {
             containerRegistry.RegisterForNavigation<AccountPage>();
             // The view sits in Views.HelperView, outside the naming rule, so its view model is named.
             containerRegistry.RegisterForNavigation<LoadingPage, LoadingPageViewModel>();
+            containerRegistry.RegisterForNavigation<SearchGasStationPage>();
+            containerRegistry.RegisterForNavigation<FilterGasStationPage>();
+            containerRegistry.RegisterForNavigation<DetailGasStation>();
 
             containerRegistry.RegisterDialog<PushCloseSessionView>();
             containerRegistry.RegisterDialog<PushImageView>();
