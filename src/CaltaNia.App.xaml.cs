@@ -67,6 +67,13 @@ namespace CaltaNia {
             containerRegistry.RegisterForNavigation<FilterGasStationPage>();
             containerRegistry.RegisterForNavigation<DetailGasStation>();
 
+            containerRegistry.RegisterForNavigation<GaragePage>();
+            containerRegistry.RegisterForNavigation<CreateTransportPage>();
+            containerRegistry.RegisterForNavigation<ContactInformationPage>();
+            containerRegistry.RegisterForNavigation<ManagingPaymentPage>();
+            containerRegistry.RegisterForNavigation<LoadDataPage>();
+            containerRegistry.RegisterForNavigation<TestPage>();
+
             containerRegistry.RegisterDialog<PushCloseSessionView>();
             containerRegistry.RegisterDialog<PushImageView>();
         }

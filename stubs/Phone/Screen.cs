@@ -202,6 +202,10 @@ namespace CaltaNia.Phone
                     if (indicator.IsRunning)
                         lines.Add(indent + "(loading)");
                     return;
+                case ZXing.Net.Mobile.Forms.ZXingBarcodeImageView barcode:
+                    if (barcode.Opacity > 0 && !string.IsNullOrEmpty(barcode.BarcodeValue))
+                        lines.Add(indent + "(" + barcode.BarcodeFormat + " " + barcode.BarcodeValue + ")");
+                    return;
                 case WebView web:
                     lines.Add(indent + "(web page " + (web.Source as UrlWebViewSource)?.Url + ")");
                     return;

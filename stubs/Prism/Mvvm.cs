@@ -69,7 +69,13 @@ namespace Prism.Mvvm
                 return;
             }
 
+            // A view whose view model is neither registered nor named by the rule keeps its binding context.
             var viewModelType = GetViewModelType(bindable.GetType());
+            if (viewModelType == null)
+            {
+                return;
+            }
+
             var factory = ViewModelFactory ?? ((view, type) => Activator.CreateInstance(type));
             bindable.BindingContext = factory(bindable, viewModelType);
         }
@@ -88,8 +94,7 @@ namespace Prism.Mvvm
 
             var name = viewType.FullName.Replace(".Views.", ".ViewModels.");
             name += name.EndsWith("View") ? "Model" : "ViewModel";
-            return viewType.Assembly.GetType(name)
-                ?? throw new InvalidOperationException($"No view model for {viewType.FullName}: {name} does not exist and none is registered.");
+            return viewType.Assembly.GetType(name);
         }
     }
 }
