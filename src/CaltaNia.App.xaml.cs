@@ -65,6 +65,7 @@ namespace CaltaNia {
 
             containerRegistry.RegisterDialog<PushCloseSessionView>();
             containerRegistry.RegisterDialog<PushImageView>();
+            containerRegistry.RegisterDialog<OpenFullScreenImage>();
         }
 
         protected override void OnInitialized() {
