@@ -76,6 +76,7 @@ namespace CaltaNia {
 
             containerRegistry.RegisterDialog<PushCloseSessionView>();
             containerRegistry.RegisterDialog<PushImageView>();
+            containerRegistry.RegisterDialog<OpenFullScreenImage>();
         }
 
         protected override void OnInitialized() {
