@@ -65,6 +65,7 @@ namespace CaltaNia {
 
             containerRegistry.RegisterDialog<PushCloseSessionView>();
             containerRegistry.RegisterDialog<PushImageView>();
+            containerRegistry.RegisterDialog<TransferBonusesPage>();
         }
 
         protected override void OnInitialized() {
