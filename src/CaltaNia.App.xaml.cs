@@ -77,6 +77,7 @@ namespace CaltaNia {
             containerRegistry.RegisterDialog<PushCloseSessionView>();
             containerRegistry.RegisterDialog<PushImageView>();
             containerRegistry.RegisterDialog<OpenFullScreenImage>();
+            containerRegistry.RegisterDialog<TransferBonusesPage>();
         }
 
         protected override void OnInitialized() {
