@@ -186,6 +186,9 @@ namespace CaltaNia.Phone
                     lines.Add(indent + "<" + (Name(input) ?? placeholder ?? "entry") + ": "
                         + (string.IsNullOrEmpty(value) ? "(" + placeholder + ")" : (input is Entry e && e.IsPassword ? "***" : value)) + ">");
                     return;
+                case Syncfusion.XForms.ComboBox.SfComboBox combo:
+                    WalkCombo(combo, lines, indent, found);
+                    return;
                 case Picker picker:
                     lines.Add(indent + "<" + (Name(picker) ?? picker.Title ?? "picker") + ": "
                         + (picker.SelectedItem?.ToString() ?? "(" + picker.Title + ")") + "> choose: " + string.Join(", ", picker.Items));
@@ -348,6 +351,31 @@ namespace CaltaNia.Phone
             return view;
         }
 
+        /// <summary>
+        /// A combo box shows its choice; a tap opens its list, whose items can then be tapped.
+        /// </summary>
+        void WalkCombo(Syncfusion.XForms.ComboBox.SfComboBox combo, List<string> lines, string indent, List<Target> found)
+        {
+            var choice = combo.SelectedItem != null ? combo.DisplayText(combo.SelectedItem) : combo.Text;
+            lines.Add(indent + "<" + (Name(combo) ?? combo.Watermark) + ": " + (string.IsNullOrEmpty(choice) ? "(" + combo.Watermark + ")" : choice) + ">");
+            found.Add(new Target { Names = Names(combo, combo.Watermark), Touch = () => combo.IsDropDownOpen = !combo.IsDropDownOpen });
+            if (!combo.IsDropDownOpen)
+                return;
+            foreach (var item in combo.FilteredItems)
+            {
+                View view;
+                if (combo.ItemTemplate != null)
+                {
+                    view = (View)combo.ItemTemplate.CreateContent();
+                    view.BindingContext = item;
+                }
+                else
+                    view = new Label { Text = combo.DisplayText(item) };
+                WalkItem(view, indent, lines, new List<Target>(), null);
+                found.Add(new Target { Names = { combo.DisplayText(item) }, Touch = () => { combo.SelectedItem = item; combo.IsDropDownOpen = false; } });
+            }
+        }
+
         void WalkMap(Map map, List<string> lines, string indent, List<Target> found)
         {
             var camera = map.CameraPosition;
@@ -451,9 +479,13 @@ namespace CaltaNia.Phone
                 return false;
             var input = Inputs(Visible(stack[stack.Count - 1])).FirstOrDefault(i =>
                 string.Equals(Name(i), name, StringComparison.OrdinalIgnoreCase)
-                || string.Equals((i as Entry)?.Placeholder ?? (i as Editor)?.Placeholder ?? (i as Picker)?.Title, name, StringComparison.OrdinalIgnoreCase));
+                || string.Equals((i as Entry)?.Placeholder ?? (i as Editor)?.Placeholder ?? (i as Picker)?.Title ?? (i as Syncfusion.XForms.ComboBox.SfComboBox)?.Watermark, name, StringComparison.OrdinalIgnoreCase));
             switch (input)
             {
+                case Syncfusion.XForms.ComboBox.SfComboBox combo:
+                    combo.IsDropDownOpen = true;
+                    combo.Text = text;
+                    return true;
                 case Picker picker:
                     var index = picker.Items.IndexOf(text);
                     if (index < 0)
@@ -474,7 +506,7 @@ namespace CaltaNia.Phone
         {
             if (element is VisualElement visual && !visual.IsVisible)
                 yield break;
-            if (element is InputView || element is Picker)
+            if (element is InputView || element is Picker || element is Syncfusion.XForms.ComboBox.SfComboBox)
                 yield return (View)element;
             IEnumerable<Element> children = ((IElementController)element).LogicalChildren;
             if (element is ItemsView items)

@@ -16,6 +16,12 @@ namespace CaltaNia.Tests
     public sealed class Harness : IDisposable
     {
         readonly WebApplication backend;
+        readonly TextWriter console = Console.Out;
+
+        /// <summary>
+        /// What the phone and the device printed, such as the numbers dialled and links opened.
+        /// </summary>
+        public StringWriter Printed { get; } = new StringWriter();
         public string Home { get; } = Path.Combine(Path.GetTempPath(), "caltania-test-" + Guid.NewGuid().ToString("N"));
         public BackendState State { get; }
         public Phone.Phone Phone { get; private set; }
@@ -24,6 +30,7 @@ namespace CaltaNia.Tests
         public Harness()
         {
             Environment.SetEnvironmentVariable("CALTANIA_HOME", Home);
+            Console.SetOut(Printed);
             backend = BackendServer.Create(new[] { "--urls", "http://127.0.0.1:0" });
             backend.StartAsync().GetAwaiter().GetResult();
             State = backend.Services.GetRequiredService<BackendState>();
@@ -62,6 +69,7 @@ namespace CaltaNia.Tests
         {
             // The phone made this thread its main thread; the backend must not wait on that queue.
             System.Threading.SynchronizationContext.SetSynchronizationContext(null);
+            Console.SetOut(console);
             backend.StopAsync().GetAwaiter().GetResult();
             try { Directory.Delete(Home, true); } catch (IOException) { }
         }
