@@ -62,6 +62,8 @@ namespace CaltaNia {
             containerRegistry.RegisterForNavigation<LoginPage>();
             // The view sits in Views.HelperView, outside the naming rule, so its view model is named.
             containerRegistry.RegisterForNavigation<LoadingPage, LoadingPageViewModel>();
+            containerRegistry.RegisterForNavigation<HistoryTransaction>();
+            containerRegistry.RegisterForNavigation<ViewToPage>();
 
             containerRegistry.RegisterDialog<PushCloseSessionView>();
             containerRegistry.RegisterDialog<PushImageView>();

@@ -107,11 +107,11 @@ namespace CaltaNia.ViewModels
             else
                 await Application.Current.MainPage.DisplayAlert("Что-то пошло не так!", "Проверьте подключение к интернету", "OK");
         }
-        private void OnGoToMap(object obj)
+        private async void OnGoToMap(object obj)
         {
-            // Navigation is started but not awaited, so the station id is published while the map
-            // page may still be opening.
-            navigationService.NavigateAsync("ViewToPage");
+            // The station id is published once the map page is open, so its view model has
+            // subscribed whether or not another map subscribed before it.
+            await navigationService.NavigateAsync("ViewToPage");
             eventAggregator.GetEvent<ISelectedGasStation>().Publish(obj.ToString());
         }
         private async void OnAddMonthCommand(object month)
