@@ -66,6 +66,9 @@ namespace CaltaNia {
             containerRegistry.RegisterForNavigation<SearchGasStationPage>();
             containerRegistry.RegisterForNavigation<FilterGasStationPage>();
             containerRegistry.RegisterForNavigation<DetailGasStation>();
+            containerRegistry.RegisterForNavigation<HistoryTransaction>();
+            containerRegistry.RegisterForNavigation<ViewToPage>();
+            containerRegistry.RegisterForNavigation<BenefitsDetailPage>();
 
             containerRegistry.RegisterForNavigation<GaragePage>();
             containerRegistry.RegisterForNavigation<CreateTransportPage>();
