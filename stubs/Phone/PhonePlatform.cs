@@ -21,7 +21,10 @@ namespace CaltaNia.Phone
     {
         readonly Queue<Action> queue = new Queue<Action>();
         public Thread Thread { get; } = Thread.CurrentThread;
-        public int PendingRequests;
+        /// <summary>
+        /// Requests on the wire and first timer ticks still to come.
+        /// </summary>
+        public int Pending;
 
         public bool IsCurrent => Thread.CurrentThread == Thread;
 
@@ -53,7 +56,7 @@ namespace CaltaNia.Phone
             var quietSince = DateTime.UtcNow;
             while (DateTime.UtcNow < end)
             {
-                if (RunOne() || PendingRequests > 0)
+                if (RunOne() || Pending > 0)
                     quietSince = DateTime.UtcNow;
                 else if (DateTime.UtcNow - quietSince >= still)
                     return;
@@ -142,20 +145,59 @@ namespace CaltaNia.Phone
 
         public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => http.GetStreamAsync(uri);
 
-        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("no isolated storage on the phone stand-in");
+        public IIsolatedStorageFile GetUserStoreForApplication() => new PhoneStorage();
 
         public void OpenUriAction(Uri uri) => Console.WriteLine("[device] open: " + uri);
 
         public void QuitApplication() => Console.WriteLine("[phone] quit");
 
+        /// <summary>
+        /// A timer's first tick, if it comes within two seconds, counts as pending work, so the
+        /// screen waits for delayed content.
+        /// </summary>
         public void StartTimer(TimeSpan interval, Func<bool> callback)
         {
             Timer timer = null;
+            var first = interval <= TimeSpan.FromSeconds(2);
+            if (first)
+                Interlocked.Increment(ref main.Pending);
             timer = new Timer(_ => main.Enqueue(() =>
             {
+                if (first)
+                {
+                    first = false;
+                    Interlocked.Decrement(ref main.Pending);
+                }
                 if (!callback())
                     timer.Dispose();
             }), null, interval, interval);
+        }
+    }
+
+    /// <summary>
+    /// The app's file store (Forms keeps downloaded images in it), a folder under the data folder.
+    /// </summary>
+    sealed class PhoneStorage : IIsolatedStorageFile
+    {
+        static string Root => Path.Combine(Environment.GetEnvironmentVariable("CALTANIA_HOME")
+            ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".caltania"), "store");
+
+        static string Full(string path) => Path.Combine(Root, path);
+
+        public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(Full(path)));
+            return Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
         }
     }
 
@@ -218,9 +260,9 @@ namespace CaltaNia.Phone
             if (Main == null)
                 return;
             if (e.Key == "System.Net.Http.HttpRequestOut.Start")
-                Interlocked.Increment(ref Main.PendingRequests);
+                Interlocked.Increment(ref Main.Pending);
             else if (e.Key == "System.Net.Http.HttpRequestOut.Stop")
-                Interlocked.Decrement(ref Main.PendingRequests);
+                Interlocked.Decrement(ref Main.Pending);
         }
 
         public void OnCompleted() { }
