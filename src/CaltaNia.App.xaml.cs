@@ -62,9 +62,15 @@ namespace CaltaNia {
             containerRegistry.RegisterForNavigation<LoginPage>();
             // The view sits in Views.HelperView, outside the naming rule, so its view model is named.
             containerRegistry.RegisterForNavigation<LoadingPage, LoadingPageViewModel>();
+            containerRegistry.RegisterForNavigation<SeasonTicketDetailPage>();
+            containerRegistry.RegisterForNavigation<SeasonTicketDescriptionPage>();
+            containerRegistry.RegisterForNavigation<ListItemForProductsSeasonTicketPage>();
+            containerRegistry.RegisterForNavigation<ListItemForGasStationSeasonTicketPage>();
 
             containerRegistry.RegisterDialog<PushCloseSessionView>();
             containerRegistry.RegisterDialog<PushImageView>();
+            containerRegistry.RegisterDialog<BuyTicketPage>();
+            containerRegistry.RegisterDialog<BuyTicketMoneyPage>();
         }
 
         protected override void OnInitialized() {

@@ -4,6 +4,7 @@ using Xamarin.Forms.Xaml;
 
 namespace CaltaNia.Views
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SelectBuyTypeView : Controls.SfBorder
     {
         public SelectBuyTypeView()

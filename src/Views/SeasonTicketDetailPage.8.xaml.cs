@@ -1,9 +1,0 @@
-using Xamarin.Forms;
-
-
-namespace CaltaNia.Views
-{
-    public partial class SeasonTicketDetailPage : ContentPage
-    {
-    }
-}
