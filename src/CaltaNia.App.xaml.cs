@@ -63,9 +63,14 @@ namespace CaltaNia {
             containerRegistry.RegisterForNavigation<AccountPage>();
             // The view sits in Views.HelperView, outside the naming rule, so its view model is named.
             containerRegistry.RegisterForNavigation<LoadingPage, LoadingPageViewModel>();
+            containerRegistry.RegisterForNavigation<Tabbed>();
             containerRegistry.RegisterForNavigation<SearchGasStationPage>();
             containerRegistry.RegisterForNavigation<FilterGasStationPage>();
             containerRegistry.RegisterForNavigation<DetailGasStation>();
+            containerRegistry.RegisterForNavigation<SeasonTicketDetailPage>();
+            containerRegistry.RegisterForNavigation<SeasonTicketDescriptionPage>();
+            containerRegistry.RegisterForNavigation<ListItemForProductsSeasonTicketPage>();
+            containerRegistry.RegisterForNavigation<ListItemForGasStationSeasonTicketPage>();
             containerRegistry.RegisterForNavigation<HistoryTransaction>();
             containerRegistry.RegisterForNavigation<ViewToPage>();
             containerRegistry.RegisterForNavigation<BenefitsDetailPage>();
@@ -81,6 +86,9 @@ namespace CaltaNia {
             containerRegistry.RegisterDialog<PushImageView>();
             containerRegistry.RegisterDialog<OpenFullScreenImage>();
             containerRegistry.RegisterDialog<TransferBonusesPage>();
+            containerRegistry.RegisterDialog<SelectBuyTypeView>();
+            containerRegistry.RegisterDialog<BuyTicketPage>();
+            containerRegistry.RegisterDialog<BuyTicketMoneyPage>();
         }
 
         protected override void OnInitialized() {
