@@ -26,6 +26,11 @@ namespace CaltaNia.Phone
         /// </summary>
         public int Pending;
 
+        /// <summary>
+        /// When the last request's answer came; the app may still be reading it.
+        /// </summary>
+        public DateTime LastAnswer;
+
         public bool IsCurrent => Thread.CurrentThread == Thread;
 
         public void Enqueue(Action action)
@@ -58,7 +63,7 @@ namespace CaltaNia.Phone
             {
                 if (RunOne() || Pending > 0)
                     quietSince = DateTime.UtcNow;
-                else if (DateTime.UtcNow - quietSince >= still)
+                else if (DateTime.UtcNow - quietSince >= (DateTime.UtcNow - LastAnswer < TimeSpan.FromSeconds(1) ? still + still + still : still))
                     return;
                 else
                     Thread.Sleep(5);
@@ -262,7 +267,10 @@ namespace CaltaNia.Phone
             if (e.Key == "System.Net.Http.HttpRequestOut.Start")
                 Interlocked.Increment(ref Main.Pending);
             else if (e.Key == "System.Net.Http.HttpRequestOut.Stop")
+            {
+                Main.LastAnswer = DateTime.UtcNow;
                 Interlocked.Decrement(ref Main.Pending);
+            }
         }
 
         public void OnCompleted() { }

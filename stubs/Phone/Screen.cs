@@ -197,6 +197,10 @@ namespace CaltaNia.Phone
                     lines.Add(indent + "(" + (toggle.IsToggled ? "on" : "off") + " " + (Name(toggle) ?? "switch") + ")");
                     found.Add(new Target { Names = Names(toggle), Touch = () => toggle.IsToggled = !toggle.IsToggled });
                     return;
+                case CaltaNia.Controls.CustomSwitch custom:
+                    lines.Add(indent + "(" + (custom.IsToggled ? "on" : "off") + " " + (Name(custom) ?? "switch") + ")");
+                    found.Add(new Target { Names = Names(custom), Touch = () => custom.IsToggled = !custom.IsToggled });
+                    return;
                 case CheckBox check:
                     lines.Add(indent + "(" + (check.IsChecked ? "x" : " ") + " " + (Name(check) ?? "check") + ")");
                     found.Add(new Target { Names = Names(check), Touch = () => check.IsChecked = !check.IsChecked });
@@ -210,7 +214,7 @@ namespace CaltaNia.Phone
                         lines.Add(indent + "(" + barcode.BarcodeFormat + " " + barcode.BarcodeValue + ")");
                     return;
                 case WebView web:
-                    lines.Add(indent + "(web page " + (web.Source as UrlWebViewSource)?.Url + ")");
+                    WalkWeb(web, lines, indent, found);
                     return;
                 case Map map:
                     WalkMap(map, lines, indent, found);
@@ -373,6 +377,50 @@ namespace CaltaNia.Phone
                     view = new Label { Text = combo.DisplayText(item) };
                 WalkItem(view, indent, lines, new List<Target>(), null);
                 found.Add(new Target { Names = { combo.DisplayText(item) }, Touch = () => { combo.SelectedItem = item; combo.IsDropDownOpen = false; } });
+            }
+        }
+
+        static readonly System.Net.Http.HttpClient web = new System.Net.Http.HttpClient();
+        readonly Dictionary<string, string> pages = new Dictionary<string, string>();
+
+        /// <summary>
+        /// A web page shows its text; its links and form buttons can be tapped: the view hears
+        /// Navigating for the address they lead to and loads it unless that is cancelled.
+        /// </summary>
+        void WalkWeb(WebView view, List<string> lines, string indent, List<Target> found)
+        {
+            var url = (view.Source as UrlWebViewSource)?.Url;
+            lines.Add(indent + "(web page " + url + ")");
+            if (string.IsNullOrEmpty(url))
+                return;
+            if (!pages.TryGetValue(url, out var html))
+            {
+                try { html = web.GetStringAsync(url).GetAwaiter().GetResult(); }
+                catch (Exception e) { html = "<p>" + e.Message + "</p>"; }
+                pages[url] = html;
+            }
+            var text = System.Text.RegularExpressions.Regex.Replace(html, "<(script|style|title)[^>]*>.*?</\\1>|<[^>]+>", "\n", System.Text.RegularExpressions.RegexOptions.Singleline);
+            foreach (var line in text.Split('\n').Select(l => System.Net.WebUtility.HtmlDecode(l).Trim()).Where(l => l.Length > 0))
+                lines.Add(indent + "  " + line);
+            var form = System.Text.RegularExpressions.Regex.Match(html, "<form[^>]*action=\"([^\"]*)\"");
+            var links = System.Text.RegularExpressions.Regex.Matches(html, "<a[^>]*href=\"([^\"]*)\"[^>]*>(.*?)</a>|<button[^>]*>(.*?)</button>");
+            foreach (System.Text.RegularExpressions.Match link in links)
+            {
+                var target = link.Groups[1].Success ? link.Groups[1].Value : form.Groups[1].Value;
+                var address = new Uri(new Uri(url), target).ToString();
+                var label = link.Groups[1].Success ? link.Groups[2].Value : link.Groups[3].Value;
+                lines.Add(indent + "  [" + label + "]");
+                found.Add(new Target
+                {
+                    Names = { label },
+                    Touch = () =>
+                    {
+                        var args = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, view.Source, address);
+                        view.SendNavigating(args);
+                        if (!args.Cancel)
+                            view.Source = address;
+                    }
+                });
             }
         }
 
