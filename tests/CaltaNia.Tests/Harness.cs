@@ -55,6 +55,9 @@ namespace CaltaNia.Tests
             if (Start().Contains("=== OnBoardingPage"))
                 Do("tap Пропустить");
             Do("type PhoneEntry " + phone, "tap Войти", "tap Код по SMS");
+            // The code is sent by the backend; under load it may come a moment after the screen settles.
+            for (int i = 0; i < 50 && !State.Codes.ContainsKey(phone); i++)
+                Do("wait 0.1");
             return Do("type Entry " + State.Codes[phone]);
         }
 
