@@ -107,7 +107,7 @@ namespace CaltaNia.Phone
         public string Settle()
         {
             do
-                Main.Pump(TimeSpan.FromSeconds(20), TimeSpan.FromMilliseconds(300));
+                Main.Pump(TimeSpan.FromSeconds(20), TimeSpan.FromMilliseconds(400));
             while (Screen.Update());
             return Screen.Render();
         }

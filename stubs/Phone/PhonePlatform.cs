@@ -61,7 +61,8 @@ namespace CaltaNia.Phone
             var quietSince = DateTime.UtcNow;
             while (DateTime.UtcNow < end)
             {
-                if (RunOne() || Pending > 0)
+                // Work the app handed to the thread pool (a Task.Run) is not over while it waits there.
+                if (RunOne() || Pending > 0 || ThreadPool.PendingWorkItemCount > 0)
                     quietSince = DateTime.UtcNow;
                 else if (DateTime.UtcNow - quietSince >= (DateTime.UtcNow - LastAnswer < TimeSpan.FromSeconds(1) ? still + still + still : still))
                     return;

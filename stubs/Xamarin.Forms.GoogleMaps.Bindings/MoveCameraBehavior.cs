@@ -1,13 +1,11 @@
 // Stand-in for Xamarin.Forms.GoogleMaps.Bindings' MoveCameraBehavior: binds a MoveCameraRequest to the map it is attached to.
 namespace Xamarin.Forms.GoogleMaps.Bindings
 {
-    public sealed class MoveCameraBehavior : Behavior<Map>
+    public sealed class MoveCameraBehavior : MapBehavior
     {
         public static readonly BindableProperty RequestProperty =
             BindableProperty.Create(nameof(Request), typeof(MoveCameraRequest), typeof(MoveCameraBehavior), null,
                 propertyChanged: OnRequestChanged);
-
-        private Map map;
 
         public MoveCameraRequest Request
         {
@@ -18,36 +16,25 @@ namespace Xamarin.Forms.GoogleMaps.Bindings
         protected override void OnAttachedTo(Map bindable)
         {
             base.OnAttachedTo(bindable);
-            map = bindable;
-            map.BindingContextChanged += OnMapBindingContextChanged;
-            BindingContext = map.BindingContext;
-            Request?.Bind(map);
+            Request?.Bind(bindable);
         }
 
         protected override void OnDetachingFrom(Map bindable)
         {
-            Request?.Unbind(map);
-            map.BindingContextChanged -= OnMapBindingContextChanged;
-            map = null;
-            BindingContext = null;
+            Request?.Unbind(bindable);
             base.OnDetachingFrom(bindable);
-        }
-
-        private void OnMapBindingContextChanged(object sender, System.EventArgs e)
-        {
-            BindingContext = map.BindingContext;
         }
 
         private static void OnRequestChanged(BindableObject bindable, object oldValue, object newValue)
         {
             var behavior = (MoveCameraBehavior)bindable;
-            if (behavior.map == null)
+            if (behavior.AttachedMap == null)
             {
                 return;
             }
 
-            ((MoveCameraRequest)oldValue)?.Unbind(behavior.map);
-            ((MoveCameraRequest)newValue)?.Bind(behavior.map);
+            ((MoveCameraRequest)oldValue)?.Unbind(behavior.AttachedMap);
+            ((MoveCameraRequest)newValue)?.Bind(behavior.AttachedMap);
         }
     }
 }
