@@ -1,5 +1,6 @@
 // Stand-in for Prism.Common (Prism.Forms): IPageAware, the resource lookup extension and the page lifecycle helpers.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -24,6 +25,38 @@ namespace Prism.Common
             }
 
             return (T)value;
+        }
+    }
+
+    // The keyed values that navigation and dialogs hand on.
+    public abstract class ParametersBase : IEnumerable<KeyValuePair<string, object>>
+    {
+        private readonly Dictionary<string, object> values = new Dictionary<string, object>();
+
+        // A key added again keeps the last value.
+        public void Add(string key, object value)
+        {
+            values[key] = value;
+        }
+
+        public bool ContainsKey(string key)
+        {
+            return values.ContainsKey(key);
+        }
+
+        public T GetValue<T>(string key)
+        {
+            return values.TryGetValue(key, out var value) ? ParameterValue.Convert<T>(value) : default;
+        }
+
+        public IEnumerator<KeyValuePair<string, object>> GetEnumerator()
+        {
+            return values.GetEnumerator();
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
         }
     }
 

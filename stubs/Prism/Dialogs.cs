@@ -53,35 +53,8 @@ namespace Prism.Services.Dialogs
         T GetValue<T>(string key);
     }
 
-    public class DialogParameters : IDialogParameters
+    public class DialogParameters : ParametersBase, IDialogParameters
     {
-        private readonly Dictionary<string, object> values = new Dictionary<string, object>();
-
-        // A key added again keeps the last value.
-        public void Add(string key, object value)
-        {
-            values[key] = value;
-        }
-
-        public bool ContainsKey(string key)
-        {
-            return values.ContainsKey(key);
-        }
-
-        public T GetValue<T>(string key)
-        {
-            return values.TryGetValue(key, out var value) ? ParameterValue.Convert<T>(value) : default;
-        }
-
-        public IEnumerator<KeyValuePair<string, object>> GetEnumerator()
-        {
-            return values.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
-        }
     }
 
     public interface IDialogResult

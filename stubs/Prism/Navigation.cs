@@ -56,10 +56,8 @@ namespace Prism.Navigation
         void Destroy();
     }
 
-    public class NavigationParameters : INavigationParameters
+    public class NavigationParameters : ParametersBase, INavigationParameters
     {
-        private readonly Dictionary<string, object> values = new Dictionary<string, object>();
-
         public NavigationParameters()
         {
         }
@@ -79,32 +77,6 @@ namespace Prism.Navigation
                 var value = separator < 0 ? null : Uri.UnescapeDataString(pair.Substring(separator + 1));
                 Add(key, value);
             }
-        }
-
-        // A key added again keeps the last value.
-        public void Add(string key, object value)
-        {
-            values[key] = value;
-        }
-
-        public bool ContainsKey(string key)
-        {
-            return values.ContainsKey(key);
-        }
-
-        public T GetValue<T>(string key)
-        {
-            return values.TryGetValue(key, out var value) ? ParameterValue.Convert<T>(value) : default;
-        }
-
-        public IEnumerator<KeyValuePair<string, object>> GetEnumerator()
-        {
-            return values.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
         }
     }
 
