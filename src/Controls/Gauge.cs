@@ -241,7 +241,7 @@ namespace CaltaNia.Controls
             labelSPers.TextColor = Color.Black;
             labelGPers.Text = common.GoldPersent!="%"? common.GoldPersent : Constants.GoldPercent;
             labelGPers.TextColor = Color.FromHex("#955A02");
-            labelPPers.Text = common.PlatinumPersent!="%"? common.PlatinumPersent : Constants.SilverPercent;
+            labelPPers.Text = common.PlatinumPersent!="%"? common.PlatinumPersent : Constants.PlatinumPercent;
             labelPPers.TextColor = Color.White;
             labelSPers.Style = (Style)control.Resources["LabelBold"];
             labelGPers.Style = (Style)control.Resources["LabelBold"];

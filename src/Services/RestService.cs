@@ -25,7 +25,6 @@ namespace CaltaNia.Services
     /// </summary>
     public class RestService : IRestQuery
     {
-        private string resource;
         private readonly IApiOptions options;
         private readonly string _login;
         private readonly string _userId;
@@ -56,19 +55,17 @@ namespace CaltaNia.Services
             Dictionary<string, string> headers = null, bool forceRefresh = false, int typeInvoke = 2)
         {
 
-            // The instance field stores the key and ProceedResponse reads it, so concurrent calls
-            // on one RestService can overwrite each other's key.
-            this.resource = resource + (content == null ? null : content.ToStringContent(_jsonSettings));
+            var cacheKey = resource + (content == null ? null : content.ToStringContent(_jsonSettings));
             if (headers != null)
             {
                 foreach (var item in headers)
                 {
                     // Example: path "a" with header network=X gives the key "a/network : X, ".
-                    this.resource += "/" + item.Key + " : " + item.Value + ", ";
+                    cacheKey += "/" + item.Key + " : " + item.Value + ", ";
                 }
             }
             // Offline, the cached entry is returned whether or not it has expired.
-            var resultCheckDataInBarrel = CheckDataInBarrel<T>(this.resource);
+            var resultCheckDataInBarrel = CheckDataInBarrel<T>(cacheKey);
             if (method == HttpMethod.Get && resultCheckDataInBarrel.Code == HttpStatusCode.OK && forceRefresh == false)
                 return resultCheckDataInBarrel;
 
@@ -172,7 +169,7 @@ namespace CaltaNia.Services
                     };
                 }
 
-                return await ProceedResponse<T>(response, headers);
+                return await ProceedResponse<T>(response, cacheKey, headers);
             }
         }
 
@@ -241,7 +238,7 @@ namespace CaltaNia.Services
             return apiRequest;
         }
 
-        private async Task<ApiResponse<T>> ProceedResponse<T>(HttpResponseMessage response, Dictionary<string, string> headers = null)
+        private async Task<ApiResponse<T>> ProceedResponse<T>(HttpResponseMessage response, string cacheKey, Dictionary<string, string> headers = null)
         {
 
             // Success is derived from Code, so transport-failure codes count as failures.
@@ -268,9 +265,9 @@ namespace CaltaNia.Services
                 {
                     // Only successful replies replace the cached entry, and they are kept for one
                     // day.
-                    Barrel.Current.Empty(resource);
+                    Barrel.Current.Empty(cacheKey);
                     apiResponse.Data = JsonConvert.DeserializeObject<T>(jsonResponse, _jsonSettings);
-                    Barrel.Current.Add(resource, apiResponse.Data, System.TimeSpan.FromDays(1));
+                    Barrel.Current.Add(cacheKey, apiResponse.Data, System.TimeSpan.FromDays(1));
                 }
                 else
                 {

@@ -26,7 +26,7 @@ namespace MonkeyCache.FileStore
             {
                 Key = key,
                 ExpirationDate = DateTime.UtcNow + expireIn,
-                Data = JsonConvert.SerializeObject(data)
+                Data = JsonConvert.SerializeObject(data, new JsonSerializerSettings { ReferenceLoopHandling = ReferenceLoopHandling.Ignore })
             };
             lock (gate)
             {

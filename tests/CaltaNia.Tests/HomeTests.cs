@@ -1,4 +1,9 @@
+using System;
+using System.Collections.ObjectModel;
 using System.Linq;
+using CaltaNia.Helpers;
+using CaltaNia.Models;
+using MonkeyCache.FileStore;
 using Xunit;
 
 namespace CaltaNia.Tests
@@ -17,11 +22,13 @@ namespace CaltaNia.Tests
         public void HomeShowsTheCardBalanceTierGaugeDiscountsAndBoughtTickets()
         {
             using var h = new Harness();
+            h.State.Loyalty.PlatinumAccrualPercent = "";
             var screen = OpenHome(h);
             Assert.Contains(Card, screen);
             Assert.Contains("2350", screen);
             Assert.Contains("Серебряный", screen);
-            Assert.Contains("#8F8F8F", screen);
+            Assert.DoesNotContain("#8F8F8F", screen);
+            Assert.Contains(Environment.NewLine + "5%", screen);
             Assert.Contains("До золота в ", screen);
             Assert.Contains("Баллов за период: 3200", screen);
             Assert.Contains("Золото с 5000", screen);
@@ -37,6 +44,16 @@ namespace CaltaNia.Tests
             screen = h.Do("tap " + Card);
             Assert.Contains("Карта " + Card, screen);
             Assert.Contains("[Блокировка карты]", screen);
+        }
+
+        [Fact]
+        public void RepliesTheHomeTabAsksForAtOnceAreCachedEachUnderItsOwnRequest()
+        {
+            using var h = new Harness();
+            OpenHome(h);
+            Assert.Equal(Card, Barrel.Current.Get<ObservableCollection<ClientInfo>>(ApiPath.Client.GetClientInfo)[0].CardNumber);
+            Assert.Equal(5000, Barrel.Current.Get<LoyaltySettings>(ApiPath.Client.GetLoyaltySettings).GoldThreshold);
+            Assert.Contains(Barrel.Current.Get<ObservableCollection<Discount>>(ApiPath.Promotions.GetDiscount), d => d.Name == "Хот-дог");
         }
 
         [Fact]
