@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using CaltaNia.Helpers;
 using CaltaNia.Models;
 using MonkeyCache.FileStore;
+using Xamarin.Forms;
 using Xunit;
 
 namespace CaltaNia.Tests
@@ -17,6 +19,9 @@ namespace CaltaNia.Tests
             h.Login();
             return h.Do("tap Главная");
         }
+
+        static IEnumerable<Element> Tree(Element element) =>
+            new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(Tree));
 
         [Fact]
         public void HomeShowsTheCardBalanceTierGaugeDiscountsAndBoughtTickets()
@@ -104,7 +109,7 @@ namespace CaltaNia.Tests
             h.State.Clients[0].QualPoints = points;
             var screen = OpenHome(h);
             Assert.Contains(tier, screen);
-            Assert.Contains(colour, screen);
+            Assert.Equal(Color.FromHex(colour), Tree(h.Phone.App.MainPage).OfType<Label>().First(l => l.Text == tier).TextColor);
             Assert.Contains(before, screen);
         }
 
