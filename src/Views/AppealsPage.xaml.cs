@@ -452,7 +452,7 @@ namespace CaltaNia.Views
                 TextColor = (Color)GetResource("Green"),
                 VerticalTextAlignment = TextAlignment.Center
             };
-            resultStoreLabel.SetBinding(Label.TextProperty, new Binding("Store", stringFormat: ""));
+            resultStoreLabel.SetBinding(Label.TextProperty, new Binding("Store", stringFormat: "АЗС №{0}"));
             Grid.SetRow(resultStoreLabel, 0);
             Grid.SetColumn(resultStoreLabel, 1);
             resultGrid.Children.Add(resultStoreLabel);
