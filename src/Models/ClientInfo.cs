@@ -83,8 +83,8 @@ namespace CaltaNia.Models
             set
             {
                 // Any value that contains "no data", in any case, is stored as empty. A null value
-                // throws here.
-                string valueData = value.ToLower()?.IndexOf("no data") == -1 ? value : string.Empty;
+                // is stored as null.
+                string valueData = value == null || value.ToLower().IndexOf("no data") == -1 ? value : string.Empty;
                 SetProperty(ref firstName, valueData);
             }
         }
@@ -95,7 +95,7 @@ namespace CaltaNia.Models
             get => lastName;
             set
             {
-                string valueData = value.ToLower()?.IndexOf("no data") == -1 ? value : string.Empty;
+                string valueData = value == null || value.ToLower().IndexOf("no data") == -1 ? value : string.Empty;
                 SetProperty(ref lastName, valueData);
             }
         }
@@ -124,7 +124,7 @@ namespace CaltaNia.Models
             get => middleName;
             set
             {
-                string valueData = value.ToLower()?.IndexOf("no data") == -1 ? value : string.Empty;
+                string valueData = value == null || value.ToLower().IndexOf("no data") == -1 ? value : string.Empty;
                 SetProperty(ref middleName, valueData);
             }
         }
@@ -250,16 +250,15 @@ namespace CaltaNia.Models
 
 
         /// <summary>
-        /// IsChanged is set only when the old value was not null and the new one neither equals it
-        /// nor contains it. Typing "Ann" over "An" therefore does not count. An exception is
-        /// recorded and the value is still stored.
+        /// IsChanged is set only when the old value was not null and the new one differs from it,
+        /// null included. An exception is recorded and the value is still stored.
         /// </summary>
         protected override bool SetProperty<T>(ref T storage, T value, [System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
         {
             try
             {
                 // A null storage skips this, so the first assignment never marks a change.
-                if (storage != null && !storage.Equals(value) && !value.ToString().Contains(storage.ToString()))
+                if (storage != null && !storage.Equals(value))
                     IsChanged = true;
             }
             catch (Exception ex)

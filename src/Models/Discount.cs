@@ -107,9 +107,9 @@ namespace CaltaNia.Models
 
                         if (i > middle)
                         {
-                            // Integer division: with 9 and middle 4 this is 98/5 = 19, then 0.19,
-                            // so the second row fills 95 % rather than 98 %.
-                            persentData = 98 / Convert.ToInt32(ProdNum - middle) / 100f;
+                            // With 9 and middle 4 this is 98/5/100 = 0.196, so the second row
+                            // fills 98 % as the first does.
+                            persentData = 98f / Convert.ToInt32(ProdNum - middle) / 100;
                         }
 
                         countRoundPoints.Persent = new FlexBasis(persentData, true);

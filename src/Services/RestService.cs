@@ -126,6 +126,10 @@ namespace CaltaNia.Services
                                     // reply.
                                     break;
                                 case 2:
+                                    // A request already retried after a refresh is not refreshed
+                                    // again, so a second 401 is answered as it is.
+                                    if (typeInvoke == 3)
+                                        break;
 
                                     var resultJwt = SecureStorage.GetAsync("TokenApi").Result;
                                     var resultRefresh = SecureStorage.GetAsync("TokenRefresh").Result;
@@ -139,9 +143,8 @@ namespace CaltaNia.Services
                                             await SecureStorage.SetAsync("TokenApi", refreshResponse.Data?.AccessToken);
                                             await SecureStorage.SetAsync("TokenRefresh", refreshResponse.Data?.RefreshToken);
                                         }
-                                        // The retry omits typeInvoke, so it takes the default of
-                                        // 2.
-                                        return await ExecuteAsync<T>(resource, method, content, isEncoded, headers, forceRefresh);
+                                        // The retry passes typeInvoke 3, so it is tried once.
+                                        return await ExecuteAsync<T>(resource, method, content, isEncoded, headers, forceRefresh, 3);
                                     }
                                     break;
                             }
@@ -181,7 +184,7 @@ namespace CaltaNia.Services
         {
             try
             {
-                if (!CrossConnectivity.Current.IsConnected)
+                if (!CrossConnectivity.Current.IsConnected && Barrel.Current.Exists(resource))
                 {
                     return new ApiResponse<T>
                     {

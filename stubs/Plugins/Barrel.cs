@@ -44,6 +44,11 @@ namespace MonkeyCache.FileStore
         }
 
         /// <summary>
+        /// True when an entry is kept for the key, expired or not.
+        /// </summary>
+        public bool Exists(string key) => Read(key) != null;
+
+        /// <summary>
         /// True when the entry has expired or is missing.
         /// </summary>
         public bool IsExpired(string key)

@@ -115,6 +115,16 @@ namespace CaltaNia.Tests
         }
 
         [Fact]
+        public void ATokenTheServerStillRefusesAfterARefreshEndsSignInWithAnError()
+        {
+            using var h = new Harness();
+            h.State.Settings.AccessTokenMinutes = 0;
+            h.Login();
+            Assert.Contains("Не удалось войти", h.Screen);
+            Assert.Equal(2, h.State.Sessions.Count);
+        }
+
+        [Fact]
         public void OpeningLoginEndsTheStoredSession()
         {
             using var h = new Harness();
