@@ -57,10 +57,11 @@ namespace CaltaNia.Extensions
             foreach (var globalPropertyItem in globalProperties)
             {
                 // A BirthDate is not copied when val2's text already contains val1's non-blank
-                // text.
+                // text; a missing val1 date is always copied.
                 if (globalPropertyItem.Property.Contains("BirthDate"))
                 {
-                    if (globalPropertyItem.Value.ToString().Contains(globalPropertyItem.ValueReference.ToString()) &&
+                    if (globalPropertyItem.ValueReference != null &&
+                        globalPropertyItem.Value.ToString().Contains(globalPropertyItem.ValueReference.ToString()) &&
                         !string.IsNullOrWhiteSpace(globalPropertyItem.ValueReference.ToString()))
                     {
                         continue;

@@ -115,6 +115,17 @@ namespace CaltaNia.Tests
         }
 
         [Fact]
+        public void AProfileWithNoBirthDateKeepsTheTypedOne()
+        {
+            using var h = new Harness();
+            h.State.Clients[0].BirthDate = null;
+            h.Login();
+            h.Do("go AccountPage", "type BirthDate 05.03.1990", "tap Сохранить");
+            Assert.Contains("Данные успешно изменены", h.Screen);
+            Assert.Equal("03/05/1990", h.State.Clients[0].BirthDate);
+        }
+
+        [Fact]
         public void OpeningLoginEndsTheStoredSession()
         {
             using var h = new Harness();
