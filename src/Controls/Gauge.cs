@@ -12,10 +12,6 @@ namespace CaltaNia.Controls
     /// </summary>
     public class Gauge : ContentView
     {
-        /// <summary>
-        /// One Triangle instance is shared by every Gauge and moved into each newly built grid.
-        /// </summary>
-        static readonly Triangle triangle = new Triangle();
         public Gauge()
         {
             // IsTabStop false here and on the inner grids keeps the gauge out of keyboard focus
@@ -50,6 +46,9 @@ namespace CaltaNia.Controls
                 return;
 
             var common = (GaugeModel)newValue;
+            // Each build gets its own pointer, so no other gauge or earlier build shares it or
+            // its margin.
+            var triangle = new Triangle();
 
             Grid mainGrid = new Grid()
             {

@@ -118,7 +118,7 @@ namespace CaltaNia.Controls
         }
 
         /// <summary>
-        /// Called for every item in UpdateItems and again for every item on each selection change.
+        /// Called for every item in UpdateItems.
         /// </summary>
         public Func<object, View> ItemTemplateView { get; set; }
 
@@ -126,8 +126,8 @@ namespace CaltaNia.Controls
 
 
         /// <summary>
-        /// Builds a new view per item on each call and recolours that view's tappable child, not
-        /// the child in the grid.
+        /// Recolours the tappable child of each view in the grid: the selected item's gets the
+        /// highlight, the rest go transparent.
         /// </summary>
         static void OnSelectedItemPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
@@ -141,17 +141,22 @@ namespace CaltaNia.Controls
                 for (int i = 0; i < gl.ItemsSource.Cast<object>().Count(); i++)
                 {
                     var item = gl.ItemsSource.Cast<object>().ElementAt(i);
-                    View view = gl.ItemTemplateView.Invoke(item);
+                    View view = gl.Children.ElementAtOrDefault(currentIndex);
 
                     View tappableView = null;
-                    if (XContainerHelpers.TryFindById(view, XAMLViewHelpers.TappableViewId, out Element element))
+                    if (view != null && XContainerHelpers.TryFindById(view, XAMLViewHelpers.TappableViewId, out Element element))
                     {
                         tappableView = element as View;
                     }
 
                     gl.BackgroundColor = Color.Transparent;
-                    
-                    if (item.Equals(newValue))
+
+                    // UpdateItems gave each built item's tappable child the item as its context; an
+                    // item it skipped has no view in the grid and is passed over here too.
+                    if (tappableView == null || !Equals(tappableView.BindingContext, item))
+                        continue;
+
+                    if (Equals(item, newValue))
                     {
                         tappableView.BackgroundColor = Color.FromHex("#939EAE");
                     }
@@ -161,8 +166,8 @@ namespace CaltaNia.Controls
                     }
                     gl.UpdateLayout();
 
-                    // currentIndex increases for every item here, whereas UpdateItems skips items
-                    // without a tappable child; the two counts match only when none are skipped.
+                    // currentIndex counts only the items UpdateItems built, so it follows their
+                    // columns and children.
                     gl.ColumnDefinitions[currentIndex].Width = GridLength.Star;
                     currentIndex++;
                 }

@@ -49,8 +49,9 @@ namespace CaltaNia.Controls
                 }
 
                 // A leading zero is replaced by the second character alone, so typing 5 after "0"
-                // gives "5"; with "07" pasted in, the result is "7".
-                if (e.NewTextValue[0] == '0' && e.NewTextValue.Length > 1)
+                // gives "5"; with "07" pasted in, the result is "7". Text that is no whole number,
+                // such as "0.", is reverted below instead.
+                if (e.NewTextValue[0] == '0' && e.NewTextValue.Length > 1 && int.TryParse(e.NewTextValue, out _))
                 {
                     ((Entry)sender).Text = e.NewTextValue[1].ToString();
                 }

@@ -30,16 +30,15 @@ namespace CaltaNia.Helpers
             if (targetObject == null)
                 return null;
 
-            var namescopeProvider = (NameScopeProvider)serviceProvider.GetService(typeof(NameScopeProvider));
+            var namescopeProvider = (IReferenceProvider)serviceProvider.GetService(typeof(IReferenceProvider));
             if(namescopeProvider == null)
             {
-                throw new ArgumentException($"INameScopeProvider not found in servive provider");
+                throw new ArgumentException($"IReferenceProvider not found in servive provider");
             }
 
-            var nameScope = NameScope.GetNameScope(targetObject);
-            // The lookup uses the target object's name scope; the cast fails if the named element
-            // is not a View.
-            View element = (View)nameScope.FindByName(Name.Name);
+            // The lookup uses the name scopes the XAML provider knows, so an element nested inside
+            // the page finds the page's names; the cast fails if the named element is not a View.
+            View element = (View)namescopeProvider.FindByName(Name.Name);
 
             var targetProperty = valueTargetProvider.TargetProperty as BindableProperty;
             if (targetProperty == null)

@@ -12,7 +12,7 @@ namespace CaltaNia.Helpers
         /// </summary>
         public static void SendMessage(string message)
         {
-            SmtpClient smtp = new SmtpClient("smtp.gmail.com", 587);
+            using SmtpClient smtp = new SmtpClient("smtp.gmail.com", 587);
             // Port 587 with EnableSsl upgrades the connection via STARTTLS before the credentials
             // are sent.
             smtp.EnableSsl = true; smtp.UseDefaultCredentials = false;
@@ -20,7 +20,7 @@ namespace CaltaNia.Helpers
             smtp.Credentials = credentials;
             MailAddress from = new MailAddress("sender@mail.example", "Xamarin");
             MailAddress to = new MailAddress("recipient@mail.example", "VELDARIO");
-            MailMessage m = new MailMessage(from, to);
+            using MailMessage m = new MailMessage(from, to);
             m.Subject = "Уведомление"; m.Body = message;
             // The body is sent as HTML, so any markup in the message is rendered.
             m.IsBodyHtml = true;
@@ -32,13 +32,13 @@ namespace CaltaNia.Helpers
         /// </summary>
         public static async Task<bool> SendMessageAsync(string message)
         {
-            SmtpClient smtp = new SmtpClient("smtp.gmail.com", 587);
+            using SmtpClient smtp = new SmtpClient("smtp.gmail.com", 587);
             smtp.EnableSsl = true; smtp.UseDefaultCredentials = false;
             NetworkCredential credentials = new NetworkCredential("sender@mail.example", "<SMTP_PASSWORD>");
             smtp.Credentials = credentials;
             MailAddress from = new MailAddress("sender@mail.example", "Xamarin");
             MailAddress to = new MailAddress("recipient@mail.example", "VELDARIO");
-            MailMessage m = new MailMessage(from, to);
+            using MailMessage m = new MailMessage(from, to);
             m.Subject = "Уведомление"; m.Body = message;
             m.IsBodyHtml = true;
             await smtp.SendMailAsync(m);

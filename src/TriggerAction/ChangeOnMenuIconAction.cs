@@ -16,9 +16,8 @@ namespace CaltaNia.TriggerAction
 
                 if (prevImage != null)
                 {
-                    // The previous icon is rebuilt from the sender's resource, so all icons
-                    // handled this way must share one SVG source.
-                    prevImage.Source = SvgImageSource.FromSvgResource(((sender.Source as SvgImageSource).Source), Application.Current.Resources.GetValue<Color>("Blue"));
+                    // The previous icon is rebuilt from its own resource, only in blue.
+                    prevImage.Source = SvgImageSource.FromSvgResource(((prevImage.Source as SvgImageSource).Source), Application.Current.Resources.GetValue<Color>("Blue"));
                 }
 
                 sender.Source = SvgImageSource.FromSvgResource(((sender.Source as SvgImageSource).Source), Application.Current.Resources.GetValue<Color>("Green"));

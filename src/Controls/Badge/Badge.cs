@@ -27,12 +27,8 @@ namespace CaltaNia.Controls.Badge
         {
             var self = (Badge)bindable;
 
-            // A null value does not match the pattern, so clearing Text leaves the previous badge
-            // text showing.
-            if (newValue is string text)
-            {
-                self.BadgeView.Text = text;
-            }
+            // A null value clears the badge text as well.
+            self.BadgeView.Text = newValue as string;
         }
 
         public string Text
