@@ -52,8 +52,8 @@ namespace CaltaNia.ViewModels
             buyTicketCommand ?? (buyTicketCommand = new DelegateCommand(OnBuyTicketCommand));
 
         /// <summary>
-        /// Async void: an exception thrown after an await is not caught here, because there is no
-        /// catch block.
+        /// Async void: an exception is recorded and the dialog stays open, so the user can try
+        /// again or close it.
         /// </summary>
         private async void OnBuyTicketCommand()
         {
@@ -63,15 +63,18 @@ namespace CaltaNia.ViewModels
                 if (payloadData != null)
                 {
                     await apiService.AuthService().RevokeToken(payloadData.RevokeToken);
+
+                    // Writes the payload back without the token, so a later dialog does not revoke it
+                    // again; the entry lasts one more day.
+                    payloadData.RevokeToken = null;
+                    Barrel.Current.Add("PayloadData", payloadData, TimeSpan.FromDays(1));
                 }
 
-                // Runs even when payloadData is null, so a missing payload throws here and the
-                // dialog never closes.
-                payloadData.RevokeToken = null;
-                // Writes the payload back without the token, so a later dialog does not revoke it
-                // again; the entry lasts one more day.
-                Barrel.Current.Add("PayloadData", payloadData, TimeSpan.FromDays(1));
                 RequestClose(null);
+            }
+            catch (Exception e)
+            {
+                e.RecordException();
             }
             finally
             {
@@ -92,8 +95,11 @@ namespace CaltaNia.ViewModels
         /// </summary>
         public void OnDialogClosed()
         {
-            payloadData.RevokeToken = null;
-            Barrel.Current.Add("PayloadData", payloadData, TimeSpan.FromDays(1));
+            if (payloadData != null)
+            {
+                payloadData.RevokeToken = null;
+                Barrel.Current.Add("PayloadData", payloadData, TimeSpan.FromDays(1));
+            }
         }
 
         public void OnDialogOpened(IDialogParameters parameters)

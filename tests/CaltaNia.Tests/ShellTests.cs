@@ -72,5 +72,17 @@ namespace CaltaNia.Tests
             h.Do("push {\"image\":\"https://promo.example/new.png\",\"open_url\":\"https://promo.example\"}", "wait 2.5");
             Assert.Contains("=== PushImageView (dialog)", h.Screen);
         }
+
+        [Fact]
+        public void ACloseSessionDialogThatOpensAfterLogoutStillCloses()
+        {
+            using var h = new Harness();
+            h.Login();
+            h.Do("push {\"revoke_token\":\"" + h.State.Sessions.Single().RefreshToken + "\"}", "tap Ещё", "tap Выход", "wait 2.5");
+            Assert.Contains("=== PushCloseSessionView (dialog)", h.Screen);
+            h.Do("tap Закрыть сессию");
+            Assert.DoesNotContain("(dialog)", h.Screen);
+            Assert.Contains("=== LoginPage", h.Screen);
+        }
     }
 }
