@@ -61,8 +61,6 @@ namespace CaltaNia.ViewModels
                 var quqrCodeResponse = await ApiService.ClientService().GetClientQrCode();
                 if (quqrCodeResponse.Success)
                 {
-                    // On a thrown exception QrValue keeps its previous value and no error message
-                    // is shown.
                     QrValue = quqrCodeResponse.Data;
                 }
                 else
@@ -74,6 +72,9 @@ namespace CaltaNia.ViewModels
             catch (Exception e)
             {
                 e.RecordException();
+                // A thrown request is shown as a failed one: the placeholder and the error message.
+                QrValue = "0";
+                IsVisibleErrorMessage = true;
             }
             finally
             {
@@ -111,10 +112,15 @@ namespace CaltaNia.ViewModels
             catch (Exception e)
             {
                 e.RecordException();
+                IsVisibleErrorMessage = true;
+                // The fade back was skipped, so the view is set back to full opacity here.
+                if (barcodeView is ZXingBarcodeImageView barCode)
+                {
+                    barCode.Opacity = 1;
+                }
             }
 
-            // Reached after a caught exception too, but a failed fade leaves the view half
-            // transparent.
+            // Reached after a caught exception too.
             IsBusy = false;
         }
     }
