@@ -27,10 +27,8 @@ namespace CaltaNia.ViewModels
 
         public UserHelperPageViewModel(INavigationService navigationService, IApiService apiService) : base(navigationService, apiService)
         {
-            // The services come from the container instead of the constructor arguments, so the
-            // injected instances are unused.
-            this.navigationService = Prism.PrismApplicationBase.Current.Container.Resolve<INavigationService>();
-            this.apiService = Prism.PrismApplicationBase.Current.Container.Resolve<IApiService>();
+            this.navigationService = navigationService;
+            this.apiService = apiService;
         }
 
         DelegateCommand logOut;
