@@ -138,10 +138,9 @@ namespace CaltaNia.ViewModels
                         // The two second wait comes before the modal stack check, so a dialog
                         // opened during the wait is still seen.
                         await Task.Delay(2000);
-                        // The check assumes each modal page has an AbsoluteLayout first child
-                        // whose second child is a ContentView; any other modal makes the cast
-                        // throw, which the catch records.
-                        if (!Prism.PrismApplicationBase.Current.MainPage.Navigation.ModalStack.Any(q => ((q.InternalChildren[0] as AbsoluteLayout).Children[1] as ContentView).Content is PushCloseSessionView))
+                        // A dialog's modal page has an AbsoluteLayout first child whose second
+                        // child is a ContentView; any other modal page is skipped by the check.
+                        if (!Prism.PrismApplicationBase.Current.MainPage.Navigation.ModalStack.Any(q => ((q.InternalChildren[0] as AbsoluteLayout)?.Children[1] as ContentView)?.Content is PushCloseSessionView))
                         {
                             dialogService.ShowDialog("PushCloseSessionView");
                         }
@@ -150,7 +149,7 @@ namespace CaltaNia.ViewModels
                     if (!payloadData.Image.IsNullOrEmptyOrWhiteSpace() && CaltaNia.Helpers.Settings.IsImageSOpen)
                     {
                         await Task.Delay(2000);
-                        if (!Prism.PrismApplicationBase.Current.MainPage.Navigation.ModalStack.Any(q => ((q.InternalChildren[0] as AbsoluteLayout).Children[1] as ContentView).Content is PushImageView))
+                        if (!Prism.PrismApplicationBase.Current.MainPage.Navigation.ModalStack.Any(q => ((q.InternalChildren[0] as AbsoluteLayout)?.Children[1] as ContentView)?.Content is PushImageView))
                         {
                             dialogService.ShowDialog("PushImageView");
                         }
