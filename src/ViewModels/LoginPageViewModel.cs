@@ -217,7 +217,9 @@ namespace CaltaNia.ViewModels
                     DateRefresh = Convert.ToDateTime(apiResponse.Data?.RefreshTokenExpires);
 
                     var apiRespUserInfo = await apiService.ClientService().GetClientInfo(true);
-                    if (apiRespUserInfo.Success)
+                    // A reply with no client or no loyalty card takes the failed-reply branch
+                    // below, so the user sees an error.
+                    if (apiRespUserInfo.Success && apiRespUserInfo.Data?.FirstOrDefault()?.ListOfLoyMembershipCard?.Any() == true)
                     {
                         var user = apiRespUserInfo.Data.FirstOrDefault();
                         // Item1 true means the card's block reason still allows entry. Otherwise
@@ -745,7 +747,7 @@ namespace CaltaNia.ViewModels
                 ? login.TrimStart('+').Replace(" ", "")
                 : Regex.Replace(login, @"[^\d]", "");
 
-            Regex regex = new(@"\d");
+            Regex regex = new(@"^\d+$");
 
             Regex regexMail = new (@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$");
 
