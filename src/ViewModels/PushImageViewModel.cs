@@ -61,10 +61,11 @@ namespace CaltaNia.ViewModels
             IsBusy = true;
             try
             {
-                if (payloadData != null)
+                if (payloadData != null && !payloadData.OpenUrl.IsNullOrEmptyOrWhiteSpace())
                 {
-                    // Not awaited, so the dialog closes without waiting for the launcher; a null
-                    // or malformed OpenUrl throws here and the dialog stays open.
+                    // Not awaited, so the dialog closes without waiting for the launcher; a
+                    // malformed OpenUrl throws here and the dialog stays open. A push with no link
+                    // just closes.
                     Launcher.OpenAsync(new Uri(payloadData.OpenUrl));
                 }
 
