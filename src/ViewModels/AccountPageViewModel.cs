@@ -322,7 +322,7 @@ namespace CaltaNia.ViewModels
                         // A failed save rolls the status back to "Новый", whatever it was before.
                         if (IsChangeStatus)
                             ClientInfo.Status = "Новый";
-                        var mComCheckInResult = Newtonsoft.Json.JsonConvert.DeserializeObject<TokenErrValue>(saveResult.RawJson);
+                        var mComCheckInResult = Newtonsoft.Json.JsonConvert.DeserializeObject<TokenErrValue>(saveResult.RawJson) ?? new TokenErrValue();
                         // Error messages made only of digits, or a zero error code, are replaced
                         // with a general retry message.
                         if (mComCheckInResult?.ErrorCode != 0)
@@ -373,7 +373,9 @@ namespace CaltaNia.ViewModels
 
         private void ExecuteResetDataCommand()
         {
-            ClientInfo = storyClientInfo;
+            // A copy, so edits after the reset leave the baseline as it was.
+            ClientInfo = (ClientInfo)storyClientInfo.Clone();
+            ClientInfo.PropertyChanged += ClientInfo_PropertyChanged;
         }
 
         /// <summary>

@@ -349,7 +349,7 @@ namespace CaltaNia.ViewModels
                     {
                         // The stream is rotated for its stored orientation, then read into memory
                         // once. The same bytes feed both the upload and the preview.
-                        var s = file.GetStreamWithImageRotatedForExternalStorage();
+                        using var s = file.GetStreamWithImageRotatedForExternalStorage();
                         var byteImg = Stream2ByteArray(s);
                         // The upload sends base64 text, while the preview reads the raw bytes
                         // through a new stream every time it is shown.
@@ -366,6 +366,10 @@ namespace CaltaNia.ViewModels
                 catch (Exception exception)
                 {
                     exception.RecordException();
+                }
+                finally
+                {
+                    file?.Dispose();
                 }
                 if (file == null)
                     return;

@@ -104,7 +104,7 @@ namespace CaltaNia.ViewModels
 
         /// <summary>
         /// True while the stored counter differs from the current match count, e.g. 0 stored
-        /// against 3 matches after a reload.
+        /// against 3 matches before the section is read.
         /// </summary>
         public bool IsVisibleMorePersonalPromotions => GetVisibleState(EnumDescription.GetDescription(PromotionEnum.Personal), personalPromotionsCount);
         public bool IsVisibleMoreAccumulativePromotions => GetVisibleState(EnumDescription.GetDescription(PromotionEnum.Accumulative), accumulativePromotionsCount);
@@ -333,10 +333,10 @@ namespace CaltaNia.ViewModels
                     // appear under "other" instead of in no section.
                     if (response.Data != null)
                         response.Data.ForEach(q => q.PartnerCategory = q.PartnerCategory != null ? q.PartnerCategory : EnumDescription.GetDescription(PromotionEnum.Default));
-                    ListPromotions = response.Data;
-                    // Counters reset after the list is set. Until the sections are read again,
-                    // each non-empty category reports a mismatch and shows its "show more" button.
+                    // Counters reset before the list is set, so the sections and "show more" flags
+                    // that its setter raises are read against the new list.
                     personalPromotionsCount = accumulativePromotionsCount = partnershipPromotionsCount = otherPromotionsCount = 0;
+                    ListPromotions = response.Data;
                 }
             }
             catch (Exception e)
@@ -344,10 +344,11 @@ namespace CaltaNia.ViewModels
                 e.RecordException();
             }
 
-            if (CurrentButton != null && FirstLoad)
+            if (FirstLoad)
             {
                 FirstLoad = false;
-                OnButtonClicked(CurrentButton);
+                if (CurrentButton != null)
+                    OnButtonClicked(CurrentButton);
             }
             IsBusy = false;
         }

@@ -176,7 +176,7 @@ namespace CaltaNia.ViewModels
                 try
                 {
                     // LoadData finishes before this lookup, so ListGasStation holds fresh data. If
-                    // the load failed, the list can be null or stale, and the inner catch swallows
+                    // the load failed, the list can be null or stale, and the inner catch records
                     // the failure.
                     var currentItem = ImTools.ArrayTools.FindFirst(ListGasStation, q => q.GasStationId == obj);
                     if (currentItem != null)
@@ -189,8 +189,9 @@ namespace CaltaNia.ViewModels
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    ex.RecordException();
                 }
                 IsBusy = false;
             }
@@ -236,6 +237,7 @@ namespace CaltaNia.ViewModels
         {
             // Zoom is kept between 1 and 18. At the lower bound, a minus press does nothing and
             // the map does not move.
+            nZoom = Math.Round((map as Map).CameraPosition.Zoom);
             if (nZoom <= 1) return;
 
             nZoom -= 1;
@@ -245,9 +247,10 @@ namespace CaltaNia.ViewModels
 
         private void OnZoomMapPlusCommand(object map)
         {
-            // At the upper bound of 18, a plus press does nothing. The level lives in nZoom and
-            // starts at 10. It is not read back from the map, so it can drift from the real zoom
-            // after pinch gestures or camera moves at level 17.
+            // At the upper bound of 18, a plus press does nothing. The level is read back from
+            // the map's camera, rounded to a whole step, so pinch gestures and camera moves at
+            // level 17 are taken into account.
+            nZoom = Math.Round((map as Map).CameraPosition.Zoom);
             if (nZoom >= 18) return;
 
             nZoom += 1;

@@ -145,6 +145,10 @@ namespace CaltaNia.ViewModels
                 if (startDate.Month != CurrentMonth.Month || endDate.Month != CurrentMonth.Month)
                     return;
                 var res = await apiService.ClientService().GetTransactions(new TransactionsParams() { DateFrom = startDate.ToString(Constants.DateFormat), DateTo = endDate.ToString(Constants.DateFormat) }, isrefresh);
+                // A load that overlapped a later one (a refresh is not blocked by a period change)
+                // answers for a period no longer shown, so its answer is dropped.
+                if (startDate != new DateTime(CurrentYear.Year, CurrentMonth.Month, 1))
+                    return;
                 // On a failed response nothing below runs, so the previous list and totals stay on
                 // screen.
                 var data =res.Success ?  res.Data : null;

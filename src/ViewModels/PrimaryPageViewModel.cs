@@ -408,7 +408,8 @@ namespace CaltaNia.ViewModels
             {
                 ex.RecordException();
             }
-            finally { this.IsBusy = false; }
+            // A reload started above clears the busy flag itself when it ends.
+            finally { if (result?.Parameters?.ContainsKey("Success") != true) this.IsBusy = false; }
         }
 
         public DelegateCommand MergeCommand =>
@@ -531,10 +532,9 @@ namespace CaltaNia.ViewModels
                 LoyaltySettings loyaltySettings = apiResponseSettings.Data;
 
                 Settings.UserBonus = DeclinationValueHelper.StrToDecimal(ClientInfo?.Point1Value, 0);
-                // ClientCard is read before the gauge is rebuilt. When it returns null this line
-                // throws, the catch is entered, and the gauge and the BeforeValue, ClientCard and
-                // CurrentColor notifications are all skipped.
-                Settings.CardNum = this.ClientCard.CardNumber;
+                // ClientCard is read before the gauge is rebuilt. When it returns null (every card
+                // cancelled, or none matches) no card number is kept, and the gauge is still built.
+                Settings.CardNum = this.ClientCard?.CardNumber;
                 this.GaugeModel = new GaugeModel()
                 {
                     CurrentValue = Convert.ToDouble(DeclinationValueHelper.StrToDecimal(this.ClientInfo?.QualPeriodPoint2Qual, 0, "floor")),

@@ -1,9 +1,10 @@
-// Stand-in for Plugin.Media.Abstractions' MediaFile, PickMediaOptions and PhotoSize: a picked file and the pick options the app sets.
+// Stand-in for Plugin.Media.Abstractions' MediaFile, PickMediaOptions and PhotoSize: a picked file (disposable, as the real one) and the pick options the app sets.
+using System;
 using System.IO;
 
 namespace Plugin.Media.Abstractions
 {
-    public class MediaFile
+    public class MediaFile : IDisposable
     {
         internal MediaFile(string path)
         {
@@ -16,6 +17,13 @@ namespace Plugin.Media.Abstractions
         /// The file's bytes as stored; no rotation is applied.
         /// </summary>
         public Stream GetStreamWithImageRotatedForExternalStorage() => File.OpenRead(Path);
+
+        /// <summary>
+        /// Nothing is held open: each stream is opened anew from the file.
+        /// </summary>
+        public void Dispose()
+        {
+        }
     }
 
     public class PickMediaOptions

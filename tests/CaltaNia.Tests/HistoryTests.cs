@@ -61,6 +61,20 @@ namespace CaltaNia.Tests
         }
 
         [Fact]
+        public void AMonthSteppedToWhileARefreshLoadsKeepsItsOwnTotals()
+        {
+            using var h = new Harness();
+            h.Login();
+            var month = DateTime.Today.AddMonths(-1).Month;
+            Assert.NotEqual(Totals(h, DateTime.Today.Year, month), Totals(h, DateTime.Today.Year, DateTime.Today.Month));
+            // Last month, once seen, is answered from the phone's store at once; the refresh waits for the backend.
+            h.Do("go HistoryTransaction", "wait 1", "tap AddMonthCommand-1", "tap AddMonthCommand1");
+            h.Phone.Screen.Tap("refresh");
+            var screen = h.Do("tap AddMonthCommand-1");
+            Assert.Contains(Totals(h, DateTime.Today.Year, month), screen);
+        }
+
+        [Fact]
         public void MapIconOpensTheMapOnTheReceiptsStation()
         {
             using var h = new Harness();

@@ -52,6 +52,16 @@ namespace CaltaNia.Tests
         }
 
         [Fact]
+        public void AClientWhoseOnlyCardIsCancelledStillSeesTheTierGauge()
+        {
+            using var h = new Harness();
+            h.State.Clients[0].Cards[0].CardStatusCode = "Аннулирована";
+            var screen = OpenHome(h);
+            Assert.Contains("Баллов за период: 3200", screen);
+            Assert.Contains("Золото с 5000", screen);
+        }
+
+        [Fact]
         public void RepliesTheHomeTabAsksForAtOnceAreCachedEachUnderItsOwnRequest()
         {
             using var h = new Harness();

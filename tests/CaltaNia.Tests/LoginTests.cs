@@ -115,6 +115,16 @@ namespace CaltaNia.Tests
         }
 
         [Fact]
+        public void CancellingChangesPutsTheLoadedProfileBackEachTime()
+        {
+            using var h = new Harness();
+            h.Login();
+            var name = "<FirstName: " + h.State.Clients[0].FirstName + ">";
+            Assert.Contains(name, h.Do("go AccountPage", "type FirstName Пётр", "tap Отменить изменения"));
+            Assert.Contains(name, h.Do("type FirstName Пётр", "tap Отменить изменения"));
+        }
+
+        [Fact]
         public void OpeningLoginEndsTheStoredSession()
         {
             using var h = new Harness();

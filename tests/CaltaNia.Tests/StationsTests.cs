@@ -32,6 +32,15 @@ namespace CaltaNia.Tests
         }
 
         [Fact]
+        public void TheZoomButtonsStepFromTheMapsOwnZoom()
+        {
+            using var h = OpenStations();
+            Assert.Contains(" zoom 17)", h.Screen);
+            Assert.Contains(" zoom 18)", h.Do("tap ZoomPlus"));
+            Assert.Contains(" zoom 16)", h.Do("tap ZoomMinus", "tap ZoomMinus"));
+        }
+
+        [Fact]
         public void ASearchByPartOfTheAddressFindsTheStationAndTheMapCentresOnIt()
         {
             using var h = OpenStations();
