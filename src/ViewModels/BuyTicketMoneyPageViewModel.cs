@@ -93,9 +93,10 @@ namespace CaltaNia.ViewModels
                     // result. All other URLs let the form navigate normally.
                     if (eventArgs.Url.ToLower().Contains("champion") && !eventArgs.Url.ToLower().Contains("fail"))
                     {
-                        // The web view is hidden first so the form cannot be used while the status
-                        // is being fetched.
+                        // The web view is hidden and the navigation cancelled first, so the form
+                        // cannot be used while the status is being fetched.
                         IsVisibleWebView = false;
+                        eventArgs.Cancel = true;
                         ApiResponse<OrderStatusExtended> response = await apiService.PromotionService().OrderStatusSber(OrderId);
                         if (response.Success)
                         {
@@ -105,8 +106,6 @@ namespace CaltaNia.ViewModels
                             // status in "OrderStatusExtended".
                             eventAggregator.GetEvent<IUpdateSubscription>().Publish(null);
                             RequestClose(parameters);
-                            // Cancel is set after an await, when the navigation may already have
-                            // gone ahead.
                             eventArgs.Cancel = true;
                         }
                         else
@@ -123,8 +122,9 @@ namespace CaltaNia.ViewModels
                 }
 
             }
-            catch
+            catch (Exception ex)
             {
+                ex.RecordException();
                 // The inner try covers eventArgs being null, or RequestClose having no subscriber,
                 // after a failure.
                 try

@@ -111,11 +111,13 @@ namespace CaltaNia.ViewModels
         {
             IsBusy = true;
             // Lists are nulled before the reload, so bindings see a change even if the server
-            // returns the same instance.
+            // returns the same instance; a failed reload puts the previous full list back.
+            var allList = AllListSubscription;
             AllListSubscription = null;
             ListSubscription = null;
           
             await LoadData(true);
+            AllListSubscription = AllListSubscription ?? allList;
             try
             {                
                 // Goes up two levels from the last tapped button to its Grid and takes the first
@@ -196,9 +198,10 @@ namespace CaltaNia.ViewModels
         {  
             Button button = obj as Button;
             currentButton = button;
-            // Tapping the tab that is already selected does nothing. Before the first content
-            // load, only currentButton is remembered, so ShowContent can apply it later.
-            if (button == historyButton || !IsLoadContent) return;
+            // Tapping the tab that is already selected filters it again, so a reload re-applies
+            // it. Before the first content load, only currentButton is remembered, so ShowContent
+            // can apply it later.
+            if (button == null || !IsLoadContent) return;
 
             BoxView line = new BoxView
             {           
@@ -247,22 +250,21 @@ namespace CaltaNia.ViewModels
             
         }
 
-        private void OnCommand()
+        private async void OnCommand()
         {
             
-             // Not awaited, so the tab is re-applied to the list that exists before the refresh
-             // finishes.
-             LoadData(true);
+             // The tab is re-applied once the refreshed list has arrived.
+             await LoadData(true);
              OnButtonClicked(currentButton);       
         }
 
-        void ShowContent(int obj)
+        async void ShowContent(int obj)
         {
             IsLoadContent = true;
             IsBusy = true;
-            // Not awaited; OnButtonClicked runs on the current list, and LoadData clears IsBusy
-            // when it completes.
-            LoadData();
+            // OnButtonClicked runs once the list has arrived, and LoadData clears IsBusy when it
+            // completes.
+            await LoadData();
             OnButtonClicked(currentButton);
         }
 

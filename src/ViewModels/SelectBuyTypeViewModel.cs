@@ -125,7 +125,7 @@ namespace CaltaNia.ViewModels
                         {
                             value = Settings.UserBonus;                           
                         }
-                        else if (value < Settings.UserBonus && value > price)
+                        else if (value <= Settings.UserBonus && value > price)
                         {
                             value = price;                          
                         }
@@ -229,7 +229,7 @@ namespace CaltaNia.ViewModels
                 {
                     val = Settings.UserBonus;                   
                 }
-                else if (val < Settings.UserBonus && val > price)
+                else if (val <= Settings.UserBonus && val > price)
                 {
                     val = price;                   
                 }
@@ -256,9 +256,9 @@ namespace CaltaNia.ViewModels
 
         private void OnBuyCommand()
         { 
-            // A bonus-only purchase requires the amount due to equal the bonuses used, which
-            // happens when the bonuses cover the whole price (CurrentPay = MaxPay = UsedBonus).
-            if (CurrentPay == UsedBonus && IsUsedBonus)
+            // A bonus-only purchase requires the bonuses used to cover the whole price
+            // (CurrentPay = MaxPay = UsedBonus = Price).
+            if (UsedBonus == SelectSubscription.Price && IsUsedBonus)
             {
                 OnBuyBonusTicketCommand();                
             }
@@ -389,6 +389,11 @@ namespace CaltaNia.ViewModels
                 catch (Exception ex)
                 {
                     ex.RecordException();
+                    Application.Current.MainPage.DisplayAlert("Ошибка обработки", "При получении ссылки на оплату, произошла ошибка. Пожалуйста обратитесь в службу поддержки.", "OK");
+                }
+                finally
+                {
+                    IsBusy = false;
                 }
             }
             else

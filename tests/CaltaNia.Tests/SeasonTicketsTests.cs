@@ -118,6 +118,56 @@ namespace CaltaNia.Tests
         }
 
         [Fact]
+        public void ABonusAmountEqualToABalanceAboveThePriceIsCutToThePrice()
+        {
+            using var h = new Harness();
+            h.Login();
+            var screen = h.Do("tap Абонементы", "tap Все", "tap Оплатить", "tap UseBonus", "type BonusEntry 2350");
+            Assert.Contains("<BonusEntry: 900>", screen);
+            Assert.Contains("900 бонусов", screen);
+            Assert.Contains("С вашего счета будут списаны 900 бонусов, подтвердите оплату?", h.Do("tap Оплатить"));
+        }
+
+        [Fact]
+        public void BonusesOfHalfThePriceLeaveTheOtherHalfToTheCard()
+        {
+            using var h = new Harness();
+            h.State.Clients.Single(c => c.Phone == Phone).Balance = 450;
+            h.Login();
+            Assert.Contains("450 ₽", h.Do("tap Абонементы", "tap Все", "tap Оплатить", "tap UseBonus"));
+            h.Do("tap Оплатить");
+            var order = Assert.Single(h.State.Orders);
+            Assert.Equal(450, order.Points);
+            Assert.Equal(450, order.Amount);
+        }
+
+        [Fact]
+        public void AfterAPaymentTheListStaysShownOnMineAndWhenTheReloadFails()
+        {
+            using var h = new Harness();
+            h.State.Clients.Single(c => c.Phone == Phone).Balance = 100;
+            h.Login();
+            // The first unpaid payment moves the list to Mine; the second one reloads Mine itself.
+            h.Do("tap Абонементы", "tap Все", "tap Оплатить", "tap Оплатить", "tap Оплатить", "tap OK");
+            h.Do("tap Оплатить", "tap Оплатить", "tap OK");
+            Assert.Contains("Абонемент на пять моек", h.Do("back"));
+            // The backend now fails the list: the one shown before stays, and the tabs still work.
+            h.State.Tickets.Single(t => t.ProductCode == "SUB-COFFEE-10").Products = null!;
+            h.Do("tap Все", "tap Оплатить", "tap Оплатить", "tap Оплатить", "tap OK", "back");
+            Assert.Contains("Десять чашек кофе", h.Do("tap Все"));
+        }
+
+        [Fact]
+        public void PullingToRefreshShowsTheTicketsAsTheyNowAre()
+        {
+            using var h = new Harness();
+            h.Login();
+            Assert.Contains("Десять чашек кофе", h.Do("tap Абонементы", "tap Все"));
+            h.State.Tickets.Single(t => t.ProductCode == "SUB-COFFEE-10").Status = "Закрыт";
+            Assert.DoesNotContain("Десять чашек кофе", h.Do("tap refresh"));
+        }
+
+        [Fact]
         public void ATicketWhoseSaleEndedWhileShownCannotBeBought()
         {
             using var h = new Harness();
