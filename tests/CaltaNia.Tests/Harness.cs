@@ -74,6 +74,8 @@ namespace CaltaNia.Tests
             System.Threading.SynchronizationContext.SetSynchronizationContext(null);
             Console.SetOut(console);
             backend.StopAsync().GetAwaiter().GetResult();
+            // Disposing releases the backend's settings file watcher; the machine allows few of them.
+            backend.DisposeAsync().AsTask().GetAwaiter().GetResult();
             try { Directory.Delete(Home, true); } catch (IOException) { }
         }
     }
