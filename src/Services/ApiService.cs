@@ -74,7 +74,7 @@ namespace CaltaNia.Services
             {
                 dictionary.Add(item.Key, item.Value ?? null);
             }
-            var sig = DataSignagtureHelper.GetDataSignature(dictionary);
+            var sig = DataSignatureHelper.GetDataSignature(dictionary);
 
             var header = new Dictionary<string, string> { { Constants.DataSig, sig } };
             var content = new System.Net.Http.FormUrlEncodedContent(new[]
@@ -184,7 +184,7 @@ namespace CaltaNia.Services
         /// </summary>
         public Task<ApiResponse<string>> GetClientQrCode()
         {
-            var getDataSignature = DataSignagtureHelper.GetDataSignature(new
+            var getDataSignature = DataSignatureHelper.GetDataSignature(new
             {
                 cardNum = Settings.CardNum,
                 operLogin = Settings.UserId
@@ -299,7 +299,7 @@ namespace CaltaNia.Services
             {
                 pairs.Add("validationCode", validationCode);
             }
-            var sig = DataSignagtureHelper.GetDataSignature(pairs);
+            var sig = DataSignatureHelper.GetDataSignature(pairs);
             var header = new Dictionary<string, string> { { Constants.DataSig, sig } };
             if (!string.IsNullOrWhiteSpace(validationCode))
             {
@@ -332,7 +332,7 @@ namespace CaltaNia.Services
                 AppVersion = "CaltaNia: " + Constants.AppVersion
             };
 
-            var sig = DataSignagtureHelper.GetDataSignature(body);
+            var sig = DataSignatureHelper.GetDataSignature(body);
             var header = new Dictionary<string, string> { { Constants.DataSig, sig } };
 
             return RestQuery.ExecuteAsync<Token>(ApiPath.Registration.CreateClientInfo, System.Net.Http.HttpMethod.Post, (object)body, false, header);

@@ -10,7 +10,7 @@ namespace CaltaNia.Helpers
     /// <summary>
     /// Signs request data as Base64 HMAC-SHA256 over sorted key=value pairs joined by &amp;.
     /// </summary>
-    public static class DataSignagtureHelper
+    public static class DataSignatureHelper
     {
         internal static string HmacSha256Digest(string message, string secret)
         {
