@@ -69,42 +69,42 @@ namespace CaltaNia.Controls
             };
             // Styles are read from this Gauge's own Resources dictionary, so the "LabelRegular"
             // and "LabelBold" keys must be available there.
-            Label silverPersent = new Label()
+            Label silverLabel = new Label()
             {
                 Margin = new Thickness(5, 0, 0, 0),
                 Text = "Серебро",
                 TextColor = Color.FromHex("#8F8F8F"),
                 Style = (Style)control.Resources["LabelRegular"]
             },
-            goldPersent = new Label()
+            goldLabel = new Label()
             {
                 Text = "Золото",
                 TextColor = Color.FromHex("#955A02"),
                 Style = (Style)control.Resources["LabelRegular"]
             },
-            platinumPersent = new Label()
+            platinumLabel = new Label()
             {
                 Margin = new Thickness(0, 0, 5, 0),
                 Text = "Платина",
                 TextColor = Color.FromHex("#848C97"),
                 Style = (Style)control.Resources["LabelRegular"]
             };
-            mainGrid.Children.Add(silverPersent, 0, 0);
-            mainGrid.Children.Add(goldPersent, 1, 0);
-            mainGrid.Children.Add(platinumPersent, 2, 0);
+            mainGrid.Children.Add(silverLabel, 0, 0);
+            mainGrid.Children.Add(goldLabel, 1, 0);
+            mainGrid.Children.Add(platinumLabel, 2, 0);
             // Percent within the current tier. With SilverMax 1000, GoldMax 3000 and PlatinumMax
             // 6000, a value of 500 gives 50. A value of 2000 gives (2000-1000)*100/2000 = 50, and
             // 4500 gives 1500*100/3000 = 50. A value equal to SilverMax falls into gold at 0; one
             // equal to GoldMax stays gold at 100.
-            double currentPersent;
+            double currentPercent;
             if (common.CurrentValue < common.SilverMax)
-                currentPersent = common.CurrentValue * 100d / common.SilverMax;
+                currentPercent = common.CurrentValue * 100d / common.SilverMax;
             else if (common.CurrentValue <= common.GoldMax)
-                currentPersent = (common.CurrentValue - common.SilverMax) * 100d / (common.GoldMax - common.SilverMax);
+                currentPercent = (common.CurrentValue - common.SilverMax) * 100d / (common.GoldMax - common.SilverMax);
             else
-                currentPersent = (common.CurrentValue - common.GoldMax) * 100d / (common.PlatinumMax - common.GoldMax);
+                currentPercent = (common.CurrentValue - common.GoldMax) * 100d / (common.PlatinumMax - common.GoldMax);
             // Any result outside 0..100, negative ones included, is drawn as a full segment.
-            currentPersent = currentPersent > 100 || currentPersent < 0 ? 100 : currentPersent;
+            currentPercent = currentPercent > 100 || currentPercent < 0 ? 100 : currentPercent;
             Grid grid = new Grid()
             {
                 IsTabStop = false,
@@ -127,8 +127,8 @@ namespace CaltaNia.Controls
                 IsTabStop = false,
                 ColumnDefinitions = new ColumnDefinitionCollection
                 {
-                    new ColumnDefinition{ Width = new GridLength(currentPersent,GridUnitType.Star) },
-                    new ColumnDefinition{ Width = new GridLength(100-currentPersent,GridUnitType.Star) }
+                    new ColumnDefinition{ Width = new GridLength(currentPercent,GridUnitType.Star) },
+                    new ColumnDefinition{ Width = new GridLength(100-currentPercent,GridUnitType.Star) }
                 }
             };
 
@@ -140,8 +140,8 @@ namespace CaltaNia.Controls
                 IsTabStop = false,
                 ColumnDefinitions = new ColumnDefinitionCollection
                 {
-                    new ColumnDefinition{ Width = new GridLength(currentPersent,GridUnitType.Star) },
-                    new ColumnDefinition{ Width = new GridLength(100-currentPersent,GridUnitType.Star) }
+                    new ColumnDefinition{ Width = new GridLength(currentPercent,GridUnitType.Star) },
+                    new ColumnDefinition{ Width = new GridLength(100-currentPercent,GridUnitType.Star) }
                 },
                 RowDefinitions = new RowDefinitionCollection
                 {
@@ -236,11 +236,11 @@ namespace CaltaNia.Controls
             // row-0 cells.
             Label labelSPers = new Label() { Margin = new Thickness(5, 0, 0, 0) }, labelGPers = new Label(), labelPPers = new Label() { Margin = new Thickness(0, 0, 5, 0) };
             // A text of exactly "%" counts as empty and is replaced by the constant.
-            labelSPers.Text = common.SilverPersent!="%"? common.SilverPersent:Constants.SilverPercent;
+            labelSPers.Text = common.SilverPercent!="%"? common.SilverPercent:Constants.SilverPercent;
             labelSPers.TextColor = Color.Black;
-            labelGPers.Text = common.GoldPersent!="%"? common.GoldPersent : Constants.GoldPercent;
+            labelGPers.Text = common.GoldPercent!="%"? common.GoldPercent : Constants.GoldPercent;
             labelGPers.TextColor = Color.FromHex("#955A02");
-            labelPPers.Text = common.PlatinumPersent!="%"? common.PlatinumPersent : Constants.PlatinumPercent;
+            labelPPers.Text = common.PlatinumPercent!="%"? common.PlatinumPercent : Constants.PlatinumPercent;
             labelPPers.TextColor = Color.White;
             labelSPers.Style = (Style)control.Resources["LabelBold"];
             labelGPers.Style = (Style)control.Resources["LabelBold"];

@@ -21,8 +21,8 @@ namespace CaltaNia.Controls
         /// <summary>
         /// Default length 1; each change rebuilds the digit boxes through CreatePinView.
         /// </summary>
-        public static readonly BindableProperty PinLenghtProperty = BindableProperty.Create(
-            nameof(PinLenght), typeof(int), typeof(PinView), 1, 
+        public static readonly BindableProperty PinLengthProperty = BindableProperty.Create(
+            nameof(PinLength), typeof(int), typeof(PinView), 1, 
             propertyChanged: PropertyChanged);
 
 
@@ -32,11 +32,11 @@ namespace CaltaNia.Controls
         /// </summary>
         static void PropertyChanged(BindableObject bindable, object oldvalue, object newvalue)
         {
-            (bindable as PinView).PinLenght = (int)newvalue;
+            (bindable as PinView).PinLength = (int)newvalue;
             (bindable as PinView).CreatePinView((int)newvalue);
         }
 
-        private int prevLenght { get; set; }
+        private int prevLength { get; set; }
 
 
         /// <summary>
@@ -90,7 +90,7 @@ namespace CaltaNia.Controls
                             item4.Text = value[3].ToString();
                             ClearEntryWithCounter(4);
                             break;
-                        // With a PinLenght below 5 there is no box at index 4, so the lookup
+                        // With a PinLength below 5 there is no box at index 4, so the lookup
                         // yields null; the catch records that error instead of letting it end the
                         // setter.
                         case 5:
@@ -127,12 +127,12 @@ namespace CaltaNia.Controls
         }
 
         /// <summary>
-        /// Blanks the boxes from index up to PinLenght-1; index 0 clears them all. A missing box
+        /// Blanks the boxes from index up to PinLength-1; index 0 clears them all. A missing box
         /// throws a NullReferenceException.
         /// </summary>
         public void ClearEntryWithCounter(int index)
         {
-            for (int i = index; i < PinLenght; i++)
+            for (int i = index; i < PinLength; i++)
             {
                 ((((Content.Children.FirstOrDefault(q => (q as Grid).TabIndex == i) as Grid)
                     .Children[1]) as HideClipboardEntry).Text) = "";
@@ -140,17 +140,17 @@ namespace CaltaNia.Controls
 
         }
 
-        public int PinLenght
+        public int PinLength
         {
-            get => (int) GetValue(PinLenghtProperty);
-            set => SetValue(PinLenghtProperty, value);
+            get => (int) GetValue(PinLengthProperty);
+            set => SetValue(PinLengthProperty, value);
         }
 
         public PinView()
         {
             InitializeComponent();
 
-            // The view binds to itself, so Pin and PinLenght in the XAML refer to this control's
+            // The view binds to itself, so Pin and PinLength in the XAML refer to this control's
             // own properties.
             BindingContext = this;
         }

@@ -22,12 +22,12 @@ namespace CaltaNia.Extensions
         private const double EARTH_RADIUS = 6378.137;
 
         /// <summary>
-        /// Falls back to Settings.JsonSetings when no settings are passed. The body is always sent
+        /// Falls back to Settings.JsonSettings when no settings are passed. The body is always sent
         /// as UTF-8 "application/json".
         /// </summary>
         public static StringContent ToStringContent(this object obj, JsonSerializerSettings settings = null)
         {
-            return new StringContent(JsonConvert.SerializeObject(obj, settings ?? Settings.JsonSetings), Encoding.UTF8, "application/json");
+            return new StringContent(JsonConvert.SerializeObject(obj, settings ?? Settings.JsonSettings), Encoding.UTF8, "application/json");
         }
 
         public static string ToStringDictionary<TKey, TValue>(this IDictionary<TKey, TValue> dictionary)
@@ -108,7 +108,7 @@ namespace CaltaNia.Extensions
         /// Case-insensitive substring match with no word boundaries, so "Select a date" or "from
         /// home" returns true.
         /// </summary>
-        public static bool IsMalisiousContent(this string str)
+        public static bool IsMaliciousContent(this string str)
         {
             return str.ToUpper().Contains("WHERE") || str.ToUpper().Contains("FROM")
                                                    || str.ToUpper().Contains("ALTER") || str.ToUpper().Contains("DELETE")

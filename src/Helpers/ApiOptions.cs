@@ -36,7 +36,7 @@ namespace CaltaNia.Helpers
 
         public JsonSerializerSettings GetJsonSettings()
         {
-            return Settings.JsonSetings;
+            return Settings.JsonSettings;
         }
 
         public string GetUserId()

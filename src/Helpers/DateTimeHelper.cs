@@ -9,7 +9,7 @@ namespace CaltaNia.Helpers
         /// AddMonths clamps to the end of February, which gives "феврале". December rolls over to
         /// "январе".
         /// </summary>
-        public static string GetMonthForGague(this DateTime dateTime)
+        public static string GetMonthForGauge(this DateTime dateTime)
         {
             var date = dateTime.AddMonths(1);
             switch (date.Month)

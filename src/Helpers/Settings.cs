@@ -133,7 +133,7 @@ namespace CaltaNia.Helpers
         /// Maps a block reason to whether the flow may proceed, plus a message and a phone number
         /// to show. Unknown reasons proceed.
         /// </summary>
-        public static (bool NeedProced, string message, string number) GetActionForReasonBlock(string tatReasonBlockMessage)
+        public static (bool NeedProceed, string message, string number) GetActionForReasonBlock(string tatReasonBlockMessage)
         {
             switch (tatReasonBlockMessage)
             {
@@ -198,7 +198,7 @@ namespace CaltaNia.Helpers
         /// Fixed day-first date format; default and null values are left out on write, and
         /// reference loops are skipped rather than throwing.
         /// </summary>
-        public static readonly JsonSerializerSettings JsonSetings = new JsonSerializerSettings
+        public static readonly JsonSerializerSettings JsonSettings = new JsonSerializerSettings
         {
             DateFormatString = "dd.MM.yyyy HH:mm:ss",
             ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
@@ -210,18 +210,18 @@ namespace CaltaNia.Helpers
         };
 
         /// <summary>
-        /// Uses ISO dates converted to UTC; it shares most options with JsonSetings, but default
+        /// Uses ISO dates converted to UTC; it shares most options with JsonSettings, but default
         /// values are written here.
         /// </summary>
         public static readonly JsonSerializerSettings IsoUtcJsonSerializerSettings = new JsonSerializerSettings
         {
             DateFormatHandling = DateFormatHandling.IsoDateFormat,
             DateTimeZoneHandling = DateTimeZoneHandling.Utc,
-            ReferenceLoopHandling = JsonSetings.ReferenceLoopHandling,
-            NullValueHandling = JsonSetings.NullValueHandling,
-            Culture = JsonSetings.Culture,
-            ContractResolver = JsonSetings.ContractResolver,
-            Formatting = JsonSetings.Formatting
+            ReferenceLoopHandling = JsonSettings.ReferenceLoopHandling,
+            NullValueHandling = JsonSettings.NullValueHandling,
+            Culture = JsonSettings.Culture,
+            ContractResolver = JsonSettings.ContractResolver,
+            Formatting = JsonSettings.Formatting
         };
         #endregion
     }

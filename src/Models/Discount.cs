@@ -103,16 +103,16 @@ namespace CaltaNia.Models
                         // Integer division comes first. For example, ProdNum 9 gives middle 4, so
                         // the first 4 items get 98/4/100 = 0.245 each.
                         var middle = Math.Truncate((double)(ProdNum / 2));
-                        var persentData = (float)(98 / middle) / 100;
+                        var percentData = (float)(98 / middle) / 100;
 
                         if (i > middle)
                         {
                             // With 9 and middle 4 this is 98/5/100 = 0.196, so the second row
                             // fills 98 % as the first does.
-                            persentData = 98f / Convert.ToInt32(ProdNum - middle) / 100;
+                            percentData = 98f / Convert.ToInt32(ProdNum - middle) / 100;
                         }
 
-                        countRoundPoints.Persent = new FlexBasis(persentData, true);
+                        countRoundPoints.Percent = new FlexBasis(percentData, true);
                     }
 
                     if (i > Score)

@@ -7,9 +7,9 @@ namespace CaltaNia.Models
     /// </summary>
     public class GaugeModel : BindableBase
     {
-        public string SilverPersent { get; set; }
-        public string GoldPersent { get; set; }
-        public string PlatinumPersent { get; set; }
+        public string SilverPercent { get; set; }
+        public string GoldPercent { get; set; }
+        public string PlatinumPercent { get; set; }
 
         public double CurrentValue { get; set; }
         public double SilverMax { get; set; }

@@ -3,7 +3,7 @@ using Xamarin.Forms;
 namespace CaltaNia.Models
 {
     /// <summary>
-    /// Display state for one stamp. Persent is set only when there are more than 7 stamps.
+    /// Display state for one stamp. Percent is set only when there are more than 7 stamps.
     /// </summary>
     public class ItemDiscount
     {
@@ -17,7 +17,7 @@ namespace CaltaNia.Models
 
         public string ImgSource { get; set; }
 
-        public FlexBasis Persent { get; set; }
+        public FlexBasis Percent { get; set; }
 
         public bool IsMore6 { get; set; }
 

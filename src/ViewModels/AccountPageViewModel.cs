@@ -138,7 +138,7 @@ namespace CaltaNia.ViewModels
                 if (ClientInfo.LastName != null)
                     ClientInfo.LastName = ClientInfo.LastName.TrimEnd();
                 // The three name parts are joined with no separator and checked as one string.
-                if ((ClientInfo.LastName + ClientInfo.FirstName + ClientInfo.MiddleName).IsDigits() || (ClientInfo.LastName + ClientInfo.FirstName + ClientInfo.MiddleName).IsMalisiousContent() || (ClientInfo.LastName + ClientInfo.FirstName + ClientInfo.MiddleName).IsSpecialCharacters())
+                if ((ClientInfo.LastName + ClientInfo.FirstName + ClientInfo.MiddleName).IsDigits() || (ClientInfo.LastName + ClientInfo.FirstName + ClientInfo.MiddleName).IsMaliciousContent() || (ClientInfo.LastName + ClientInfo.FirstName + ClientInfo.MiddleName).IsSpecialCharacters())
                 {
                     await App.Current.MainPage.DisplayAlert("Внимание!",
                         "Проверьте правильность ввода ФИО:\n"+ClientInfo.LastName+" "+ClientInfo.FirstName+" "+ClientInfo.MiddleName, "OK");

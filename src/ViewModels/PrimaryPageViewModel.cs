@@ -96,7 +96,7 @@ namespace CaltaNia.ViewModels
             {
                 try
                 {
-                    string targetMonth = CaltaNia.Helpers.DateTimeHelper.GetMonthForGague(DateTime.Now);
+                    string targetMonth = CaltaNia.Helpers.DateTimeHelper.GetMonthForGauge(DateTime.Now);
 
 
                     // The tier is chosen from the qualifying points rounded down. For example,
@@ -538,9 +538,9 @@ namespace CaltaNia.ViewModels
                 this.GaugeModel = new GaugeModel()
                 {
                     CurrentValue = Convert.ToDouble(DeclinationValueHelper.StrToDecimal(this.ClientInfo?.QualPeriodPoint2Qual, 0, "floor")),
-                    SilverPersent = clientInfo?.SilverAccrualPercent + "%",
-                    GoldPersent = clientInfo?.GoldAccrualPercent + "%",
-                    PlatinumPersent = clientInfo?.PlatinumAccrualPercent + "%",
+                    SilverPercent = clientInfo?.SilverAccrualPercent + "%",
+                    GoldPercent = clientInfo?.GoldAccrualPercent + "%",
+                    PlatinumPercent = clientInfo?.PlatinumAccrualPercent + "%",
                     SilverMax = loyaltySettings.GoldThreshold,
                     GoldMax = loyaltySettings.PlatinumThreshold,
                     PlatinumMax = loyaltySettings.PlatinumThreshold * 2,

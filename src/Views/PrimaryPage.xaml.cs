@@ -35,7 +35,7 @@ namespace CaltaNia.Views
             subscriptionSelector.NotPurchased = CreatePaymentTemplate();
             var discountItemSelector = (DiscountItemTemplateSelector)Resources["DiscountItemTemplateSelector"];
             discountItemSelector.BoldElement = new DataTemplate(LoadCheckedElementTemplate);
-            discountItemSelector.LigthElement = new DataTemplate(LoadElementTemplate);
+            discountItemSelector.LightElement = new DataTemplate(LoadElementTemplate);
             discountItemSelector.LastElement = new DataTemplate(new al { parentValues = new object[] { this } }.LoadDataTemplate);
             ((DiscountTemplateSelector)Resources["DiscountTemplateSelector"]).BasicTemplate = CreateDiscountGroupTemplate();
             BindableLayout.SetItemTemplate(SubscriptionList, new DataTemplate(LoadDataTemplate));
@@ -646,7 +646,7 @@ namespace CaltaNia.Views
             moreThanSixTrigger.Setters.Add(new Setter { Property = View.MarginProperty, Value = new Thickness(0) });
             // Only takes effect when this grid sits directly in a FlexLayout; the bound value must
             // be a FlexBasis, e.g. a relative share of the row width.
-            moreThanSixTrigger.Setters.Add(new Setter { Property = FlexLayout.BasisProperty, Value = new Binding("Persent") });
+            moreThanSixTrigger.Setters.Add(new Setter { Property = FlexLayout.BasisProperty, Value = new Binding("Percent") });
             grid.Triggers.Add(moreThanSixTrigger);
 
             var icon = CreateElementIcon();
@@ -679,7 +679,7 @@ namespace CaltaNia.Views
             };
             // Unlike the checked template, the margin is kept here, so each item keeps its
             // five-unit gap alongside the bound basis.
-            moreThanSixTrigger.Setters.Add(new Setter { Property = FlexLayout.BasisProperty, Value = new Binding("Persent") });
+            moreThanSixTrigger.Setters.Add(new Setter { Property = FlexLayout.BasisProperty, Value = new Binding("Percent") });
             grid.Triggers.Add(moreThanSixTrigger);
 
             var icon = CreateElementIcon();
@@ -762,7 +762,7 @@ namespace CaltaNia.Views
 				};
 				// Basis and Grow only take effect when the grid is a child of a FlexLayout;
 				// elsewhere these attached properties are ignored.
-				moreTrigger.Setters.Add(new Setter { Property = FlexLayout.BasisProperty, Value = new Binding("Persent") });
+				moreTrigger.Setters.Add(new Setter { Property = FlexLayout.BasisProperty, Value = new Binding("Percent") });
 				moreTrigger.Setters.Add(new Setter { Property = FlexLayout.GrowProperty, Value = 2f });
 				grid.Triggers.Add(moreTrigger);
 

@@ -24,7 +24,7 @@ namespace CaltaNia.Views
 
         /// <summary>
         /// Attached in XAML to the PinView's PropertyChanged, so it runs for every property change
-        /// on that control, including PinLenght set to 6.
+        /// on that control, including PinLength set to 6.
         /// </summary>
         private void BindableObject_OnPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
