@@ -24,14 +24,14 @@ namespace CaltaNia.Controls
         public bool IsToggled
         {
             get => (bool)this.GetValue(CustomSwitch.IsToggledProperty);
-            set => this.SetValue(CustomSwitch.IsToggledProperty, (object)value);
+            set => this.SetValue(CustomSwitch.IsToggledProperty, value);
         }
 
         /// <summary>
         /// The 40 by 24 track; the tree walk in ToggledChanged expects it as Content, holding
         /// Circle as its content.
         /// </summary>
-        public SfBorder Conteiner = new SfBorder()
+        public SfBorder Container = new SfBorder()
         {
             BackgroundColor = Color.FromHex("#C4C4C4"),
             WidthRequest = 40,
@@ -62,9 +62,7 @@ namespace CaltaNia.Controls
         private static async void ToggledChanged(BindableObject bindable, object oldvalue, object newvalue)
         {
             // Relies on the order track then knob set up in the constructor.
-            var layout = (((bindable as CustomSwitch)?.Children[0] as SfBorder)?.Children[0]);
-
-            SfBorder circle = ((layout as SfBorder));
+            SfBorder circle = ((bindable as CustomSwitch)?.Children[0] as SfBorder)?.Children[0] as SfBorder;
 
             // Reads the property again, not newvalue; both give the same state at this point.
             if ((bindable as CustomSwitch).IsToggled)
@@ -110,11 +108,11 @@ namespace CaltaNia.Controls
         {
             // The knob must be the track's content for the Children lookups in ToggledChanged to
             // resolve.
-            Conteiner.Content = Circle;
+            Container.Content = Circle;
             // Both the knob and the track take taps, so touching either one toggles the switch.
             Circle.GestureRecognizers.Add(new TapGestureRecognizer(TappedCallback));
-            Conteiner.GestureRecognizers.Add(new TapGestureRecognizer(TappedCallback));
-            Content = Conteiner;
+            Container.GestureRecognizers.Add(new TapGestureRecognizer(TappedCallback));
+            Content = Container;
         }
         private async void TappedCallback(Xamarin.Forms.View arg1, object arg2)
         {

@@ -11,9 +11,8 @@ namespace CaltaNia.Converters
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            if (value is decimal)
+            if (value is decimal amount)
             {
-                decimal amount = (decimal)value;
                 // Zero counts as not positive: 0 turns red, 0.01 green.
                 var color = amount > 0 ? Color.Green : Color.Red;
 

@@ -42,36 +42,34 @@ namespace CaltaNia.Extensions
         /// </summary>
         public static object DetailedCompare<T>(this T val1, T val2, T returnObj)
         {
-            var localizeProperty = val2;
-            var globalizeProperty = val1;
-            var globalProperties = globalizeProperty.GetType().GetProperties()
+            var changedProperties = val1.GetType().GetProperties()
                 .Select(f => new
                 {
                     Property = f.Name,
-                    Value = f.GetValue(localizeProperty),
-                    ValueReference = f.GetValue(globalizeProperty)
+                    Value = f.GetValue(val2),
+                    ValueReference = f.GetValue(val1)
                 })
                 .Where(v => v.Value != null && !v.Value.Equals(v.ValueReference))
                 .ToList();
 
-            foreach (var globalPropertyItem in globalProperties)
+            foreach (var changedProperty in changedProperties)
             {
                 // A BirthDate is not copied when val2's text already contains val1's non-blank
                 // text; a missing val1 date is always copied.
-                if (globalPropertyItem.Property.Contains("BirthDate"))
+                if (changedProperty.Property.Contains("BirthDate"))
                 {
-                    if (globalPropertyItem.ValueReference != null &&
-                        globalPropertyItem.Value.ToString().Contains(globalPropertyItem.ValueReference.ToString()) &&
-                        !string.IsNullOrWhiteSpace(globalPropertyItem.ValueReference.ToString()))
+                    if (changedProperty.ValueReference != null &&
+                        changedProperty.Value.ToString().Contains(changedProperty.ValueReference.ToString()) &&
+                        !string.IsNullOrWhiteSpace(changedProperty.ValueReference.ToString()))
                     {
                         continue;
                     }
                 }
 
-                var prop = returnObj.GetType().GetProperty(globalPropertyItem.Property);
+                var prop = returnObj.GetType().GetProperty(changedProperty.Property);
                 if (prop.CanWrite)
                 {
-                    prop.SetValue(returnObj, globalPropertyItem.Value);
+                    prop.SetValue(returnObj, changedProperty.Value);
                 }
             }
 
@@ -208,15 +206,15 @@ namespace CaltaNia.Extensions
             return (degrees * Math.PI) / 180.0;
         }
 
-        public static string ExtractJwt(this string TokenApi, string tkey)
+        public static string ExtractJwt(this string token, string claim)
         {
             string result = null;
-            if (!string.IsNullOrWhiteSpace(TokenApi) && !string.IsNullOrWhiteSpace(tkey))
+            if (!string.IsNullOrWhiteSpace(token) && !string.IsNullOrWhiteSpace(claim))
             {
                 // Only the payload is decoded and the signature is not checked. Every claim is
                 // read as a string.
-                var dict = new JwtDecoder(new JsonNetSerializer(), new JwtBase64UrlEncoder()).DecodeToObject<Dictionary<string, string>>(TokenApi);
-                result = dict.ContainsKey(tkey) ? dict[tkey] : null;
+                var dict = new JwtDecoder(new JsonNetSerializer(), new JwtBase64UrlEncoder()).DecodeToObject<Dictionary<string, string>>(token);
+                result = dict.ContainsKey(claim) ? dict[claim] : null;
             }
 
             return result;
