@@ -123,12 +123,12 @@ namespace CaltaNia.Services
         /// <summary>
         /// The form pairs go in as the body object and are sent as JSON, since isEncoded is false.
         /// </summary>
-        public Task<ApiResponse<bool>> BlockUnblockCard(string cardNum, string bunbCard)
+        public Task<ApiResponse<bool>> BlockUnblockCard(string cardNum, string operation)
         {
             var pairs = new Dictionary<string, string>
             {
                 {"cardNum", cardNum},
-                {"operation", bunbCard}
+                {"operation", operation}
             };
             return RestQuery.ExecuteAsync<bool>(ApiPath.Client.BlockUnblockCard, System.Net.Http.HttpMethod.Put,
                  pairs, false, null, false);
@@ -184,12 +184,12 @@ namespace CaltaNia.Services
         /// </summary>
         public Task<ApiResponse<string>> GetClientQrCode()
         {
-            var getDataSignature = DataSignatureHelper.GetDataSignature(new
+            var sig = DataSignatureHelper.GetDataSignature(new
             {
                 cardNum = Settings.CardNum,
                 operLogin = Settings.UserId
             });
-            var headers = new Dictionary<string, string> { { "cardNum", Settings.CardNum }, { Constants.DataSig, getDataSignature } };
+            var headers = new Dictionary<string, string> { { "cardNum", Settings.CardNum }, { Constants.DataSig, sig } };
             return RestQuery.ExecuteAsync<string>(ApiPath.Client.GenerateQrCode, System.Net.Http.HttpMethod.Get, null, false, headers, true);
         }
     }
@@ -335,7 +335,7 @@ namespace CaltaNia.Services
             var sig = DataSignatureHelper.GetDataSignature(body);
             var header = new Dictionary<string, string> { { Constants.DataSig, sig } };
 
-            return RestQuery.ExecuteAsync<Token>(ApiPath.Registration.CreateClientInfo, System.Net.Http.HttpMethod.Post, (object)body, false, header);
+            return RestQuery.ExecuteAsync<Token>(ApiPath.Registration.CreateClientInfo, System.Net.Http.HttpMethod.Post, body, false, header);
         }
     }
 }

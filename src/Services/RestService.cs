@@ -89,7 +89,7 @@ namespace CaltaNia.Services
 
                         if (response.StatusCode == HttpStatusCode.Unauthorized || (resource == ApiPath.Token.RefreshToken && response.StatusCode == HttpStatusCode.InternalServerError))
                         {
-                            var _apiService = Prism.PrismApplicationBase.Current.Container.Resolve<IApiService>();
+                            var apiService = Prism.PrismApplicationBase.Current.Container.Resolve<IApiService>();
                             // 0 means login, 1 means refresh, and 2 means any other endpoint.
                             int inScenario = 2;
 
@@ -134,7 +134,7 @@ namespace CaltaNia.Services
                                     var resultJwt = SecureStorage.GetAsync("TokenApi").Result;
                                     var resultRefresh = SecureStorage.GetAsync("TokenRefresh").Result;
 
-                                    var refreshResponse = await _apiService.AuthService().RefreshToken(resultJwt, resultRefresh);
+                                    var refreshResponse = await apiService.AuthService().RefreshToken(resultJwt, resultRefresh);
 
                                     if (refreshResponse.Success)
                                     {
@@ -180,25 +180,25 @@ namespace CaltaNia.Services
         /// Reports OK only when cached data can be used. NoContent means the request should go to
         /// the network.
         /// </summary>
-        private ApiResponse<T> CheckDataInBarrel<T>(string resource)
+        private ApiResponse<T> CheckDataInBarrel<T>(string cacheKey)
         {
             try
             {
-                if (!CrossConnectivity.Current.IsConnected && Barrel.Current.Exists(resource))
+                if (!CrossConnectivity.Current.IsConnected && Barrel.Current.Exists(cacheKey))
                 {
                     return new ApiResponse<T>
                     {
                         Code = HttpStatusCode.OK,
-                        Data = Barrel.Current.Get<T>(resource)
+                        Data = Barrel.Current.Get<T>(cacheKey)
                     };
                 }
 
-                if (!Barrel.Current.IsExpired(resource))
+                if (!Barrel.Current.IsExpired(cacheKey))
                 {
                     return new ApiResponse<T>
                     {
                         Code = HttpStatusCode.OK,
-                        Data = Barrel.Current.Get<T>(resource)
+                        Data = Barrel.Current.Get<T>(cacheKey)
                     };
                 }
             }
@@ -270,7 +270,7 @@ namespace CaltaNia.Services
                     // day.
                     Barrel.Current.Empty(cacheKey);
                     apiResponse.Data = JsonConvert.DeserializeObject<T>(jsonResponse, _jsonSettings);
-                    Barrel.Current.Add(cacheKey, apiResponse.Data, System.TimeSpan.FromDays(1));
+                    Barrel.Current.Add(cacheKey, apiResponse.Data, System.TimeSpan.FromDays(Constants.WsDataExpireDays));
                 }
                 else
                 {

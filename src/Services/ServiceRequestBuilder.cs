@@ -21,16 +21,16 @@ namespace CaltaNia.Services
         /// DateFrom and DateTo go into the query filter, and the same object is also passed as the
         /// request content.
         /// </summary>
-        public Task<ApiResponse<ObservableCollection<ServiceRequest>>> GetServiceRequest(ServiceRequestParams Dates, bool forseRefresh = false)
+        public Task<ApiResponse<ObservableCollection<ServiceRequest>>> GetServiceRequest(ServiceRequestParams dates, bool forceRefresh = false)
         {
             var filter = new Dictionary<string, string>
 {
-    { "DateFrom", Dates.DateFrom },
-    { "DateTo", Dates.DateTo }
+    { "DateFrom", dates.DateFrom },
+    { "DateTo", dates.DateTo }
 };
-            // The value of forseRefresh is passed on to the query, so a caller can ask for a fresh
+            // The value of forceRefresh is passed on to the query, so a caller can ask for a fresh
             // fetch.
-            return RestQuery.ExecuteAsync<ObservableCollection<ServiceRequest>>(ApiPath.ServiceRequests.GetServiceRequests, HttpMethod.Get, Dates, false, filter, forseRefresh);
+            return RestQuery.ExecuteAsync<ObservableCollection<ServiceRequest>>(ApiPath.ServiceRequests.GetServiceRequests, HttpMethod.Get, dates, false, filter, forceRefresh);
         }
         public Task<ApiResponse<bool>> CreateServiceRequest(ServiceRequestForCreate content)
         {
