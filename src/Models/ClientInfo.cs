@@ -288,9 +288,9 @@ namespace CaltaNia.Models
             else
             {
                 DateTime.TryParse(other.BirthDate, out DateTime birthDateOther);
-                DateTime.TryParse(BirthDate, out DateTime birthDate);
+                DateTime.TryParse(BirthDate, out DateTime birthDateThis);
 
-                if (birthDateOther == birthDate &&
+                if (birthDateOther == birthDateThis &&
                    MailingFlag == other.MailingFlag &&
                    FirstName == other.FirstName &&
                    MiddleName == other.MiddleName &&

@@ -80,21 +80,21 @@ namespace CaltaNia.Models
                 int endDiscount = 100;
                 ObservableCollection<ItemDiscount> roundPoints = new ObservableCollection<ItemDiscount>();
 
-                int auxiliaryCounter = 1;
+                int opacityFull = 1;
                 double opacityGray = 0.2;
 
                 double opacityLast = 0.5;
 
                 for (int i = 1; i <= this.ProdNum; i++)
                 {
-                    var countRoundPoints = new ItemDiscount()
+                    var roundPoint = new ItemDiscount()
                     {
                         IsBoldElement = true,
                         IsLastElement = false,
-                        Opacity = auxiliaryCounter,
+                        Opacity = opacityFull,
                         ImgSource = this.ImgBase64 != null ? "data:image/svg+xml;base64, " + this.ImgBase64 : this.ImgUrl,
                         IsMore6 = ProdNum > 7 ? true : false,
-                        IsLessOrMath3 = ProdNum <= 3 ? true : false,
+                        IsLessOrEqual3 = ProdNum <= 3 ? true : false,
                         LastElementColor = ColorImg
                     };
 
@@ -112,28 +112,28 @@ namespace CaltaNia.Models
                             percentData = 98f / Convert.ToInt32(ProdNum - middle) / 100;
                         }
 
-                        countRoundPoints.Percent = new FlexBasis(percentData, true);
+                        roundPoint.Percent = new FlexBasis(percentData, true);
                     }
 
                     if (i > Score)
                     {
-                        countRoundPoints.Opacity = opacityGray;
-                        countRoundPoints.IsBoldElement = false;
-                        countRoundPoints.IsLastElement = false;
+                        roundPoint.Opacity = opacityGray;
+                        roundPoint.IsBoldElement = false;
+                        roundPoint.IsLastElement = false;
                     }
 
                     if (i == this.ProdNum)
                     {
-                        countRoundPoints.Opacity = opacityLast;
-                        countRoundPoints.IsBoldElement = false;
-                        countRoundPoints.IsLastElement = true;
+                        roundPoint.Opacity = opacityLast;
+                        roundPoint.IsBoldElement = false;
+                        roundPoint.IsLastElement = true;
 
                         // 100 % shows a gift text. A null Percent counts as 50 %, and a fraction
                         // is cut off, so 12.9 shows 12.
-                        countRoundPoints.ItemText = Percent != endDiscount ? $"Скидка {Math.Truncate(Percent ?? 50)}%" : "В подарок";
+                        roundPoint.ItemText = Percent != endDiscount ? $"Скидка {Math.Truncate(Percent ?? 50)}%" : "В подарок";
                     }
 
-                    roundPoints.Add(countRoundPoints);
+                    roundPoints.Add(roundPoint);
                 }
 
 

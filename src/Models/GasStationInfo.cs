@@ -33,7 +33,7 @@ namespace CaltaNia.Models
             get
             {
                 // Each read creates a new descriptor from the embedded pin resource.
-                return SetPinIconStream();
+                return CreatePinIcon();
             }
         }
 
@@ -50,7 +50,7 @@ namespace CaltaNia.Models
             }
         }
 
-        private BitmapDescriptor SetPinIconStream()
+        private BitmapDescriptor CreatePinIcon()
         {
             return BitmapDescriptorFactory.FromStream(typeof(Views.GasStationPage).GetTypeInfo().Assembly
                                                                       .GetManifestResourceStream("CaltaNia.Resources.Image.Pin.png"));

@@ -21,7 +21,7 @@ namespace CaltaNia.Models
 
         public bool IsMore6 { get; set; }
 
-        public bool IsLessOrMath3 { get; set; }
+        public bool IsLessOrEqual3 { get; set; }
 
         public string LastElementColor { get; set; }
     }

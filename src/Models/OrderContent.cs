@@ -31,7 +31,7 @@ namespace CaltaNia.Models
         /// Заправка?
         /// </summary>
         public bool HasOil { get; set; }
-        public string AmmountOil { get; set; }
+        public string AmountOil { get; set; }
         public bool HasProducts { get; set; }
         /// <summary>
         /// Коррекция

@@ -17,7 +17,7 @@ namespace CaltaNia.Models
         public string Id { get; set; }
 
         [JsonIgnore]
-        public ObservableCollection<Subscription> ListFotTemplate =>
+        public ObservableCollection<Subscription> ListForTemplate =>
             new ObservableCollection<Subscription> { this };
 
         [JsonIgnore]

@@ -265,7 +265,7 @@ namespace CaltaNia.ViewModels
                 IsGift = isGift,
                 IsCashback = isCashback,
                 NeedEstimate = needEstimate,                       
-                AmmountOil = oils.ToString("#,0") + " л.",
+                AmountOil = oils.ToString("#,0") + " л.",
                 HasProducts = hasProducts,
                 IsPlus = (decAccruedPoints > 0),
                 PointsPlus = decAccruedPoints > 0 ? "+" + decAccruedPoints.ToString().Replace(".",",") : "",
@@ -355,7 +355,7 @@ namespace CaltaNia.ViewModels
                     container.Children.Add(new Label
                     {
                         Margin = new Thickness(3, 0),
-                        Text = order.AmmountOil + (order.HasProducts ? " + " : ""),
+                        Text = order.AmountOil + (order.HasProducts ? " + " : ""),
                         TextColor = (Color)Application.Current.Resources["Gray-Text"],
                         FontSize = 14,
                         VerticalOptions = LayoutOptions.Center

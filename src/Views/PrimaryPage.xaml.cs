@@ -469,10 +469,10 @@ namespace CaltaNia.Views
             card.Children.Add(header);
 
             var itemsLayout = new StackLayout();
-            // The selector chooses a template per entry in ListFotTemplate, so rows of different
+            // The selector chooses a template per entry in ListForTemplate, so rows of different
             // kinds can sit in one card.
             BindableLayout.SetItemTemplateSelector(itemsLayout, (DataTemplateSelector)FindResource("SubscriptionTemplateSelector"));
-            itemsLayout.SetBinding(BindableLayout.ItemsSourceProperty, "ListFotTemplate");
+            itemsLayout.SetBinding(BindableLayout.ItemsSourceProperty, "ListForTemplate");
             card.Children.Add(itemsLayout);
 
             var validityLayout = new StackLayout
@@ -768,7 +768,7 @@ namespace CaltaNia.Views
 
 				var lessTrigger = new DataTrigger(typeof(Grid))
 				{
-					Binding = new Binding("IsLessOrMath3"),
+					Binding = new Binding("IsLessOrEqual3"),
 					Value = "True",
 				};
 				// The grid moves down 5 while the icon and badge move up 5, so together they
@@ -786,7 +786,7 @@ namespace CaltaNia.Views
 				icon.SetBinding(CachedImage.SourceProperty, new Binding("ImgSource"));
 				var iconTrigger = new DataTrigger(typeof(SvgCachedImage))
 				{
-					Binding = new Binding("IsLessOrMath3"),
+					Binding = new Binding("IsLessOrEqual3"),
 					Value = "True",
 				};
 				iconTrigger.Setters.Add(new Setter { Property = VisualElement.TranslationYProperty, Value = -5d });
@@ -806,7 +806,7 @@ namespace CaltaNia.Views
 				Grid.SetRow(badge, 0);
 				var badgeTrigger = new DataTrigger(typeof(Image))
 				{
-					Binding = new Binding("IsLessOrMath3"),
+					Binding = new Binding("IsLessOrEqual3"),
 					Value = "True",
 				};
 				badgeTrigger.Setters.Add(new Setter { Property = VisualElement.TranslationYProperty, Value = -5d });

@@ -705,7 +705,7 @@ namespace CaltaNia.Views
 
                 var vouchers = new StackLayout();
                 BindableLayout.SetItemTemplateSelector(vouchers, (DataTemplateSelector)FindStaticResource("SubscriptionTemplateSelector", vouchers, content, card));
-                vouchers.SetBinding(BindableLayout.ItemsSourceProperty, "ListFotTemplate");
+                vouchers.SetBinding(BindableLayout.ItemsSourceProperty, "ListForTemplate");
                 content.Children.Add(vouchers);
 
                 card.Content = content;

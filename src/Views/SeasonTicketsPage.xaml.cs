@@ -608,10 +608,10 @@ namespace CaltaNia.Views
 
                 StackLayout itemsLayout = new StackLayout();
                 // The selector picks a template per nested entry, so the entries in
-                // ListFotTemplate may be of different kinds.
+                // ListForTemplate may be of different kinds.
                 object templateSelector = FindStaticResource("SubscriptionTemplateSelector", nameScope, BindableLayout.ItemTemplateSelectorProperty, itemsLayout, content, card, template);
                 itemsLayout.SetValue(BindableLayout.ItemTemplateSelectorProperty, templateSelector);
-                itemsLayout.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("ListFotTemplate", BindingMode.OneWay));
+                itemsLayout.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("ListForTemplate", BindingMode.OneWay));
                 content.Children.Add(itemsLayout);
 
                 StackLayout periodLayout = new StackLayout();
