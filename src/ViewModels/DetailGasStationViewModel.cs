@@ -86,11 +86,11 @@ namespace CaltaNia.ViewModels
                 GasStationInfo.StoreType = Constants.defPos.DistanceBetween(GasStationInfo.Position).ToString();
                 // Products are split on the exact category "Топливо": matches go to the fuel list,
                 // everything else, including null categories, to services.
-                List<ProductAtGasStation> gasTypeAddStation = GasStationInfo.ProductsGasStation.Where(q => q.ProductCategory == "Топливо").ToList();
-                List<ProductAtGasStation> daddAddStation = GasStationInfo.ProductsGasStation.Where(q => q.ProductCategory != "Топливо").ToList();
+                List<ProductAtGasStation> fuelProducts = GasStationInfo.ProductsGasStation.Where(q => q.ProductCategory == "Топливо").ToList();
+                List<ProductAtGasStation> otherProducts = GasStationInfo.ProductsGasStation.Where(q => q.ProductCategory != "Топливо").ToList();
 
-                ListGasType = new ObservableCollection<ProductAtGasStation>(gasTypeAddStation);
-                ServiceProducts = new ObservableCollection<ProductAtGasStation>(daddAddStation);
+                ListGasType = new ObservableCollection<ProductAtGasStation>(fuelProducts);
+                ServiceProducts = new ObservableCollection<ProductAtGasStation>(otherProducts);
 
                 // Raised explicitly, since the StoreType change above happens on the same object
                 // and does not raise through the setter.

@@ -28,7 +28,7 @@ namespace CaltaNia.ViewModels
         }
 
         #region -- Private helpers --
-        private List<string> dunamicFilterList = new List<string>();
+        private List<string> dynamicFilterList = new List<string>();
         private bool isLoaded = default;
         #endregion
         #region -- Public properties --
@@ -56,9 +56,9 @@ namespace CaltaNia.ViewModels
         /// The refresh command only clears IsBusy; no data is reloaded.
         /// </summary>
         public DelegateCommand<object> RefreshCommand =>
-           refreshCommand ?? (refreshCommand = new DelegateCommand<object>(IsRefreshing));
+           refreshCommand ?? (refreshCommand = new DelegateCommand<object>(OnRefreshCommand));
 
-        private void IsRefreshing(object obj)
+        private void OnRefreshCommand(object obj)
         {
             IsBusy = false;
         }
@@ -88,7 +88,7 @@ namespace CaltaNia.ViewModels
                 FilterGasStationPage contentPage = obj as FilterGasStationPage;
 
                 // With nothing to restore, the layouts are not walked at all.
-                if (dunamicFilterList.Count == 0)
+                if (dynamicFilterList.Count == 0)
                     return;
 
                 FlexLayout parentLayout = contentPage.FindByName("ServiceFilter") as FlexLayout;
@@ -99,7 +99,7 @@ namespace CaltaNia.ViewModels
                 foreach (View item in parentLayout?.Children)
                 {
                     Button button = (item as SfBorder)?.Children?.FirstOrDefault() as Button;
-                    if (dunamicFilterList.Contains(button.Text))
+                    if (dynamicFilterList.Contains(button.Text))
                         OnFilterElementButtonCommand(button);
                 }
 
@@ -107,7 +107,7 @@ namespace CaltaNia.ViewModels
                 foreach (View item in gasLayout?.Children)
                 {
                     Button button = (item as SfBorder)?.Children?.FirstOrDefault() as Button;
-                    if (dunamicFilterList.Contains(button.Text))
+                    if (dynamicFilterList.Contains(button.Text))
                         OnFilterElementButtonCommand(button);
                 }
             }
@@ -118,7 +118,7 @@ namespace CaltaNia.ViewModels
         {
             try
             {
-                ObservableCollection<GasStationInfo> gasStationInfo = GetFilteredGasStatiom(dunamicFilterList);
+                ObservableCollection<GasStationInfo> gasStationInfo = GetFilteredGasStations(dynamicFilterList);
 
                 // When no station matches, the user stays on this page with the current picks and
                 // sees a notice instead.
@@ -127,7 +127,7 @@ namespace CaltaNia.ViewModels
                     // Navigation back happens first, and the parent then receives both the picks
                     // and the stations that matched them.
                     await navigationService.GoBackAsync();
-                    await Parent.GetGasStationWithFilter(dunamicFilterList, gasStationInfo);
+                    await Parent.GetGasStationWithFilter(dynamicFilterList, gasStationInfo);
                     return;
                 }
 
@@ -136,7 +136,7 @@ namespace CaltaNia.ViewModels
             catch (Exception e) { e.RecordException(); }
         }
 
-        public ObservableCollection<GasStationInfo> GetFilteredGasStatiom(List<string> items)
+        public ObservableCollection<GasStationInfo> GetFilteredGasStations(List<string> items)
         {
             ObservableCollection<GasStationInfo> gasStation = new ObservableCollection<GasStationInfo>();
 
@@ -182,7 +182,7 @@ namespace CaltaNia.ViewModels
 
                 // Every text with one or more characters is removed, which clears the list in
                 // place without replacing the shared instance.
-                dunamicFilterList.RemoveAll(q => q.Length > 0);
+                dynamicFilterList.RemoveAll(q => q.Length > 0);
             }
             catch (Exception e) { e.RecordException(); }
         }
@@ -193,20 +193,20 @@ namespace CaltaNia.ViewModels
             {
                 Button button = obj as Button;
                 SfBorder parent = button.Parent as SfBorder;
-                bool c = dunamicFilterList.Contains(button.Text) == false;
+                bool selected = dynamicFilterList.Contains(button.Text) == false;
                 // While isLoaded is true the test is inverted: a button whose text is already in
                 // the list counts as selected, so restored picks are marked without being added a
                 // second time.
-                c = isLoaded == true ? !c : c;
+                selected = isLoaded == true ? !selected : selected;
 
-                if (c)
+                if (selected)
                 {
                     parent.BorderColor = (Color)Application.Current.Resources["Green"];
                     button.FontFamily = (OnPlatform<string>)Application.Current.Resources["Roboto-Bold"];
                     // Only a user tap adds the text; during the restore pass the text is already
                     // present in the list.
                     if (!isLoaded)
-                        dunamicFilterList.Add(button.Text);
+                        dynamicFilterList.Add(button.Text);
                 }
                 else
                 {
@@ -214,7 +214,7 @@ namespace CaltaNia.ViewModels
                     button.FontFamily = (OnPlatform<string>)Application.Current.Resources["Roboto-Regular"];
                     // Deselecting resets the style and removes the text, and Remove does nothing
                     // when the text is absent.
-                    dunamicFilterList.Remove(button.Text);
+                    dynamicFilterList.Remove(button.Text);
                 }
             }
             catch (Exception e) { e.RecordException(); }
@@ -226,7 +226,7 @@ namespace CaltaNia.ViewModels
             {
                 // The list passed in as "FilterList" is used directly, so picks made on this
                 // screen are applied to that same list object.
-                dunamicFilterList = parameters.GetValue<List<string>>("FilterList");
+                dynamicFilterList = parameters.GetValue<List<string>>("FilterList");
                 Parent = parameters.GetValue<GasStationPageViewModel>("Parent");
 
                 // Products are de-duplicated by ProductName, so each name gets one toggle button
@@ -242,7 +242,7 @@ namespace CaltaNia.ViewModels
                 // selected, and it is reset right after so that later taps toggle normally.
                 isLoaded = true;
 
-                if (dunamicFilterList.Count > 0)
+                if (dynamicFilterList.Count > 0)
                     OnLoadContent(pageAware.Page);
 
                 isLoaded = false;

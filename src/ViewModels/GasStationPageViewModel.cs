@@ -28,8 +28,8 @@ namespace CaltaNia.ViewModels
         private readonly INavigationService navigationService;
         private readonly IApiService apiService;
         private double nZoom = 10;
-        private ObservableCollection<GasStationInfo> listGasStationHastory;
-        private DelegateCommand<InfoWindowClickedEventArgs> infoWindowClieckedCommand;
+        private ObservableCollection<GasStationInfo> listGasStationHistory;
+        private DelegateCommand<InfoWindowClickedEventArgs> infoWindowClickedCommand;
         private DelegateCommand<PinClickedEventArgs> pinClickedCommand;
         private GasStationInfo selectedStationInfo;
         private DelegateCommand<object> moveToPlace;
@@ -106,8 +106,8 @@ namespace CaltaNia.ViewModels
 
         public ObservableCollection<GasStationInfo> ListGasStationHistory
         {
-            get { return listGasStationHastory; }
-            set { SetProperty(ref listGasStationHastory, value); }
+            get { return listGasStationHistory; }
+            set { SetProperty(ref listGasStationHistory, value); }
         }
 
         public GasStationPageViewModel(IEventAggregator eventAggregator, INavigationService navigationService, IApiService apiService)
@@ -139,14 +139,14 @@ namespace CaltaNia.ViewModels
             navigationService.GoBackAsync();
         });
 
-        public DelegateCommand<object> GetUserLocationCommandd => getUserLocation ??
+        public DelegateCommand<object> GetUserLocationCommand => getUserLocation ??
                (getUserLocation = new DelegateCommand<object>(GetUserLocation));
 
         public DelegateCommand<object> MoveToPlace => moveToPlace ??
                (moveToPlace = new DelegateCommand<object>(OnMoveToPlace));
 
-        public DelegateCommand<InfoWindowClickedEventArgs> InfoWindowClickedCommand => infoWindowClieckedCommand
-          ?? (infoWindowClieckedCommand = new DelegateCommand<InfoWindowClickedEventArgs>(OnInfoWindowClickedCommand));
+        public DelegateCommand<InfoWindowClickedEventArgs> InfoWindowClickedCommand => infoWindowClickedCommand
+          ?? (infoWindowClickedCommand = new DelegateCommand<InfoWindowClickedEventArgs>(OnInfoWindowClickedCommand));
 
         public DelegateCommand<PinClickedEventArgs> PinClickedCommand => pinClickedCommand ??
            (pinClickedCommand = new DelegateCommand<PinClickedEventArgs>(OnPinClickedCommand));
@@ -182,10 +182,10 @@ namespace CaltaNia.ViewModels
                     if (currentItem != null)
                     {
                         // Stations without coordinates are found but not focused, because
-                        // IsFunChanged needs both values.
+                        // FocusStation needs both values.
                         if (currentItem.Latitude != null && currentItem.Longitude != null)
                         {
-                            IsFunChanged(currentItem);
+                            FocusStation(currentItem);
                         }
                     }
                 }
@@ -216,7 +216,7 @@ namespace CaltaNia.ViewModels
             LoadData();
         }
 
-        public void IsFunChanged(GasStationInfo obj)
+        public void FocusStation(GasStationInfo obj)
         {
             SelectedStation = obj;
 
@@ -224,7 +224,7 @@ namespace CaltaNia.ViewModels
             // The count test is the only way to tell a filtered list from a full one. When a
             // filter has shrunk ListGasStation, the unfiltered copy from the last load is put
             // back, so the selected station is on the map before the camera moves there.
-            if (ListGasStation.Count != listGasStationHastory.Count)
+            if (ListGasStation.Count != listGasStationHistory.Count)
             {
                 ListGasStation = ListGasStationHistory;
             }
@@ -371,10 +371,10 @@ namespace CaltaNia.ViewModels
         {
             // The pin's BindingContext is expected to be a GasStationInfo. Any other context sends
             // null to the detail page.
-            var gasStatioInfo = args.Pin.BindingContext as GasStationInfo;
+            var gasStationInfo = args.Pin.BindingContext as GasStationInfo;
 
             var navParams = new NavigationParameters();
-            navParams.Add("GasStationInfo", gasStatioInfo);
+            navParams.Add("GasStationInfo", gasStationInfo);
 
             navigationService.NavigateAsync("DetailGasStation", navParams);
             return;
@@ -431,7 +431,7 @@ namespace CaltaNia.ViewModels
                     }
 
                     // A separate collection holds the full, unfiltered list. Filters replace
-                    // ListGasStation and leave this one as the restore point for IsFunChanged.
+                    // ListGasStation and leave this one as the restore point for FocusStation.
                     ListGasStationHistory = new ObservableCollection<GasStationInfo>(ListGasStation);
 
                     RaisePropertyChanged(nameof(ListGasStation));
@@ -496,7 +496,6 @@ namespace CaltaNia.ViewModels
                 double minDist = 1e6;
                 GasStationInfo closestStation = null;
 
-                var currentPosition = Constants.defPos;
                 // A default position of zero in either coordinate counts as no known location. In
                 // that case the first station in the list is focused instead.
                 if (Constants.defPos.Latitude != 0 && Constants.defPos.Longitude != 0)

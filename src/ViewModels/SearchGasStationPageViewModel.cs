@@ -84,15 +84,15 @@ namespace CaltaNia.ViewModels
         }
 
 
-        private void OnSelectedGasStation(object gasStation)
+        private void OnSelectedGasStation(object listView)
         {
             try
             {
                 // The picked station goes both to the parent view model, when one was passed, and
                 // back through the navigation parameters under "GasStation".
-                var s = new NavigationParameters { { "GasStation", (gasStation as ListView).SelectedItem as GasStationInfo } };
-                Parent?.IsFunChanged((gasStation as ListView).SelectedItem as GasStationInfo);
-                navigationService.GoBackAsync(s);
+                var parameters = new NavigationParameters { { "GasStation", (listView as ListView).SelectedItem as GasStationInfo } };
+                Parent?.FocusStation((listView as ListView).SelectedItem as GasStationInfo);
+                navigationService.GoBackAsync(parameters);
             }
             catch (Exception exception)
             {
