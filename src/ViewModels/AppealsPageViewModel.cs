@@ -47,8 +47,8 @@ namespace CaltaNia.ViewModels
         private readonly IDialogService DialogService;
         private readonly IApiService apiService;
         private DelegateCommand createRequest;
-        private ObservableCollection<SrType> typeRequestLiSrTypes;
-        private DelegateCommand addAtachmentDelegateCommand;
+        private ObservableCollection<SrType> typeRequestList;
+        private DelegateCommand addAttachmentCommand;
         private object selectedType;
         private object selectedGasStation;
         private string description;
@@ -111,8 +111,8 @@ namespace CaltaNia.ViewModels
         }
         public ObservableCollection<SrType> TypeRequestList
         {
-            get => typeRequestLiSrTypes;
-            set => SetProperty(ref typeRequestLiSrTypes, value);
+            get => typeRequestList;
+            set => SetProperty(ref typeRequestList, value);
         }
 
         private ObservableCollection<ServiceRequest> serviceRequestList = new ObservableCollection<ServiceRequest>();
@@ -159,7 +159,7 @@ namespace CaltaNia.ViewModels
         public DelegateCommand<object> AddMonthCommand => addMonthCommand ??= new DelegateCommand<object>(OnAddMonthCommand);
         public DelegateCommand<object> OpenImage => openImage ??= new DelegateCommand<object>(OpenImageClicked);
         public DelegateCommand<object> DeleteImgCommand => deleteImgCommand ??= new DelegateCommand<object>(OnDeleteImg);
-        public DelegateCommand AddAtachmentDelegateCommand => addAtachmentDelegateCommand ??= new DelegateCommand(OnAttachmentFile);
+        public DelegateCommand AddAttachmentCommand => addAttachmentCommand ??= new DelegateCommand(OnAttachmentFile);
         public DelegateCommand CreateRequestCommand => createRequest ??= new DelegateCommand(OnCreatedRequest);
         public bool IsUpdateContent
         {
@@ -468,17 +468,17 @@ namespace CaltaNia.ViewModels
 
 
         /// <summary>
-        /// When isFirstLaunch is false, the request types and station list are loaded too, and they
+        /// When refresh is false, the request types and station list are loaded too, and they
         /// are set only if both calls succeed. When it is true, it is passed on to the service as
         /// the refresh flag.
         /// </summary>
-        public async Task LoadData(bool isFirstLaunch = false)
+        public async Task LoadData(bool refresh = false)
         {
             try
             {
                 IsVisibleNotData = false;
                 TemplateString = "Загрузка данных...";
-                if (!isFirstLaunch)
+                if (!refresh)
                 {
                     var apiResponseGetType = await apiService.ServiceRequest().GetServiceRequestType();
                     var stations = await apiService.GasStationService().GetGasStationList(false);
@@ -505,7 +505,7 @@ namespace CaltaNia.ViewModels
                     {
                         DateFrom = startDate.ToString(Constants.DateFormat),
                         DateTo = endDate.ToString(Constants.DateFormat)
-                    }, isFirstLaunch);
+                    }, refresh);
 
                     if (apiResponse.Success)
                     {
@@ -531,15 +531,15 @@ namespace CaltaNia.ViewModels
         {
             if (item.AttachmentFlg == "Y")
             {
-                var responseAttech = await apiService.ServiceRequest().GetServiceRequestFilesAsync(item.ServiceRequestId);
-                if (responseAttech.Success && responseAttech.Data != null)
+                var attachmentsResponse = await apiService.ServiceRequest().GetServiceRequestFilesAsync(item.ServiceRequestId);
+                if (attachmentsResponse.Success && attachmentsResponse.Data != null)
                 {
                     var attachments = new ObservableCollection<ServiceRequestAttachmentClass>();
                     // The counter is a display name for documents only. It goes up after each
                     // document, so documents are named 1, 2, 3 and images share whatever number is
                     // current.
                     int i = 1;
-                    foreach (var attachmentItem in responseAttech.Data?.ServiceRequestAttachmentOut)
+                    foreach (var attachmentItem in attachmentsResponse.Data?.ServiceRequestAttachmentOut)
                     {
                         try
                         {
