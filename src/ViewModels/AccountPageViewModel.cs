@@ -32,7 +32,7 @@ namespace CaltaNia.ViewModels
         /// </summary>
         private ClientInfo clientInfo = new ClientInfo { Status = "NonActive", Mf = "Мужской", BirthDate = string.Empty };
 
-        private ClientInfo storyClientInfo;
+        private ClientInfo savedClientInfo;
 
         private DelegateCommand resetDataCommand;
 
@@ -322,22 +322,22 @@ namespace CaltaNia.ViewModels
                         // A failed save rolls the status back to "Новый", whatever it was before.
                         if (IsChangeStatus)
                             ClientInfo.Status = "Новый";
-                        var mComCheckInResult = Newtonsoft.Json.JsonConvert.DeserializeObject<TokenErrValue>(saveResult.RawJson) ?? new TokenErrValue();
+                        var saveError = Newtonsoft.Json.JsonConvert.DeserializeObject<TokenErrValue>(saveResult.RawJson) ?? new TokenErrValue();
                         // Error messages made only of digits, or a zero error code, are replaced
                         // with a general retry message.
-                        if (mComCheckInResult?.ErrorCode != 0)
+                        if (saveError?.ErrorCode != 0)
                         {
-                            if (mComCheckInResult.ErrorMessage.IsDigits())
+                            if (saveError.ErrorMessage.IsDigits())
                             {
-                                mComCheckInResult.ErrorMessage = "Не удалось сохранить данные. Попробуйте позже";
+                                saveError.ErrorMessage = "Не удалось сохранить данные. Попробуйте позже";
                             }
                         }
                         else
                         {
-                            mComCheckInResult.ErrorMessage = "Не удалось сохранить данные. Попробуйте позже";
+                            saveError.ErrorMessage = "Не удалось сохранить данные. Попробуйте позже";
                         }
                         await App.Current.MainPage.DisplayAlert("Ошибка",
-                            mComCheckInResult.ErrorMessage, "OK");
+                            saveError.ErrorMessage, "OK");
                     }
                 }
                 else
@@ -374,7 +374,7 @@ namespace CaltaNia.ViewModels
         private void ExecuteResetDataCommand()
         {
             // A copy, so edits after the reset leave the baseline as it was.
-            ClientInfo = (ClientInfo)storyClientInfo.Clone();
+            ClientInfo = (ClientInfo)savedClientInfo.Clone();
             ClientInfo.PropertyChanged += ClientInfo_PropertyChanged;
         }
 
@@ -399,7 +399,7 @@ namespace CaltaNia.ViewModels
                     ClientInfo.Phone = phone;
                     ConfigureValidationRules();
                     ClientInfo.PropertyChanged += ClientInfo_PropertyChanged;
-                    storyClientInfo = new ClientInfo();
+                    savedClientInfo = new ClientInfo();
                 }
                 else
                 {
@@ -419,7 +419,7 @@ namespace CaltaNia.ViewModels
                             ClientInfo.IsValidDateTime = true;
                         }
                         ConfigureValidationRules();
-                        storyClientInfo = (ClientInfo)ClientInfo.Clone();
+                        savedClientInfo = (ClientInfo)ClientInfo.Clone();
                     }
                 }
             }
@@ -437,7 +437,7 @@ namespace CaltaNia.ViewModels
             // handler again.
             ClientInfo.PropertyChanged -= ClientInfo_PropertyChanged;
 
-            if (storyClientInfo.Equals(ClientInfo))
+            if (savedClientInfo.Equals(ClientInfo))
             {
                 ClientInfo.IsChanged = false;
             }

@@ -44,8 +44,8 @@ namespace CaltaNia.ViewModels
             try
             {
                 // A rooted result just ends the command; RootHelper handles any user message.
-                var isRewoted = await RootHelper.CheckRoot(environment, toast);
-                if (isRewoted)
+                var isRooted = await RootHelper.CheckRoot(environment, toast);
+                if (isRooted)
                 {
                     return;
                 }

@@ -65,7 +65,7 @@ namespace CaltaNia.ViewModels
         /// <summary>
         /// Текст сообщения о выслании СМС
         /// </summary>
-        public string SendedText { get => sendedText; set => SetProperty(ref sendedText, value); }
+        public string SentText { get => sentText; set => SetProperty(ref sentText, value); }
         /// <summary>
         /// Показать СМС выслан
         /// </summary>
@@ -269,8 +269,8 @@ namespace CaltaNia.ViewModels
                                 var text = apiRespUserInfo?.ErrorShort.ErrorMessage;
                                 // The same filter as in the other handlers: messages with digits
                                 // or mentioning "siebel" are replaced by the generic text.
-                                var content = text.Any(q => char.IsDigit(q)) || text.ToLower().Contains("siebel");
-                                if (!content)
+                                var hideServerText = text.Any(q => char.IsDigit(q)) || text.ToLower().Contains("siebel");
+                                if (!hideServerText)
                                 {
                                     errorMessage = text;
                                 }
@@ -283,7 +283,7 @@ namespace CaltaNia.ViewModels
                 else
                 {
                     currentPinView.ClearEntry();
-                    var setA = true;
+                    var showErrorMessage = true;
 
                     if (string.IsNullOrWhiteSpace(apiResponse?.ErrorShort?.ErrorMessage))
                     {
@@ -296,20 +296,20 @@ namespace CaltaNia.ViewModels
                         if (apiResponse?.ErrorShort?.ErrorMessage != null)
                         {
                             var text = apiResponse?.ErrorShort?.ErrorMessage;
-                            var content = text.Any(q => char.IsDigit(q)) || text.ToLower().Contains("siebel");
-                            if (!content)
+                            var hideServerText = text.Any(q => char.IsDigit(q)) || text.ToLower().Contains("siebel");
+                            if (!hideServerText)
                             {
                                 errorMessage = text;
                             }
-                            // For codes 2 and 5, setA stays false, so only the call-error block is
+                            // For codes 2 and 5, showErrorMessage stays false, so only the call-error block is
                             // shown and the general message is not.
                             if (apiResponse?.ErrorShort?.ErrorCode == 2 || apiResponse?.ErrorShort?.ErrorCode == 5)
                             {
-                                setA = false;
+                                showErrorMessage = false;
                                 IsVisibleErrorCallMessage = true;
                             }
                         }
-                        if (setA)
+                        if (showErrorMessage)
                         {
                             ErrorMessage = errorMessage;
                             IsVisibleErrorMessage = true;
@@ -380,8 +380,8 @@ namespace CaltaNia.ViewModels
                         if (apiResponse.ErrorShort?.ErrorMessage != null)
                         {
                             var text = apiResponse?.ErrorShort.ErrorMessage;
-                            var content = text.Any(q => char.IsDigit(q)) || text.ToLower().Contains("siebel");
-                            if (!content)
+                            var hideServerText = text.Any(q => char.IsDigit(q)) || text.ToLower().Contains("siebel");
+                            if (!hideServerText)
                             {
                                 errorMessage = text;
                             }
@@ -465,8 +465,8 @@ namespace CaltaNia.ViewModels
                         if (apiResponse.ErrorShort?.ErrorMessage != null)
                         {
                             var text = apiResponse?.ErrorShort.ErrorMessage;
-                            var content = text.Any(q => char.IsDigit(q)) || text.ToLower().Contains("siebel");
-                            if (!content)
+                            var hideServerText = text.Any(q => char.IsDigit(q)) || text.ToLower().Contains("siebel");
+                            if (!hideServerText)
                             {
                                 errorMessage = text;
                             }
@@ -593,7 +593,7 @@ namespace CaltaNia.ViewModels
                     // leading '+'. Convert.ToInt64 throws if login is not all digits; the outer
                     // catch records that.
                     string number = $"{Convert.ToInt64(login):#(###) ###-##-##}";
-                    SendedText = $"Введите код из СМС, отправленный{Environment.NewLine} на номер +{number}";
+                    SentText = $"Введите код из СМС, отправленный{Environment.NewLine} на номер +{number}";
                     TimerTick = 60;
                     ButtonSendEnabled = false;
                     typeAuth = "Выслать";
@@ -629,14 +629,14 @@ namespace CaltaNia.ViewModels
                     ButtonSendEnabled = false;
                     if (loginMethod == LoginMethod.SMS)
                     {
-                        SendedText = $"Мы выслали SMS на номер{Environment.NewLine}{$"{Convert.ToInt64(login):+#(###) ###-##-##}"}{Environment.NewLine}Введите полученный код";
+                        SentText = $"Мы выслали SMS на номер{Environment.NewLine}{$"{Convert.ToInt64(login):+#(###) ###-##-##}"}{Environment.NewLine}Введите полученный код";
                         IsVisibleAuthFromSms = true;
                         typeAuth = "Выслать";
                         maxLength = 6;
                     }
                     else
                     {
-                        SendedText = $"Звоним {$"{Convert.ToInt64(login):+#(###) ###-##-##}"}" +
+                        SentText = $"Звоним {$"{Convert.ToInt64(login):+#(###) ###-##-##}"}" +
                             $"{Environment.NewLine}Введите 4 последние цифры {Environment.NewLine} из номера входящего звонка";
                         IsVisibleAuthFromCall = true;
                         typeAuth = "Перезвонить";
@@ -655,7 +655,7 @@ namespace CaltaNia.ViewModels
                 }
                 else
                 {
-                    bool setA = true;
+                    bool showErrorMessage = true;
                     string errorMessage = $"Не удалось отправить проверочный код.{Environment.NewLine}Попробуйте отправить его позже";
                     if (apiResponse != null)
                     {
@@ -664,8 +664,8 @@ namespace CaltaNia.ViewModels
                             var text = apiResponse?.ErrorShort?.ErrorMessage;
                             // Server text is shown only if it has no digits and does not mention
                             // "siebel". Otherwise the generic message stays.
-                            var content = text.Any(q => char.IsDigit(q)) || text.ToLower().Contains("siebel");
-                            if (!content)
+                            var hideServerText = text.Any(q => char.IsDigit(q)) || text.ToLower().Contains("siebel");
+                            if (!hideServerText)
                             {
                                 errorMessage = $"Не удалось отправить проверочный код.{Environment.NewLine}Подробнее: {text}";
                             }
@@ -674,12 +674,12 @@ namespace CaltaNia.ViewModels
                             // the general error text.
                             if (apiResponse?.ErrorShort?.ErrorCode == 2 || apiResponse?.ErrorShort?.ErrorCode == 5)
                             {
-                                setA = false;
+                                showErrorMessage = false;
                                 IsVisibleErrorCallMessage = true;
                             }
                         }
                     }
-                    if (setA)
+                    if (showErrorMessage)
                     {
                         ErrorMessage = errorMessage;
                         IsVisibleErrorMessage = true;
@@ -913,7 +913,7 @@ namespace CaltaNia.ViewModels
         private bool isVisibleResentRegister;
         private bool isVisibleAuthFromSms;
         private bool isVisibleAuthFromCall;
-        private string sendedText;
+        private string sentText;
         private bool isRegistration;
         private bool isStarted;
 

@@ -54,18 +54,18 @@ namespace CaltaNia.ViewModels
             {
                 var namePage = $"{page}";
 
-                var navigationParametrs = new NavigationParameters();
+                var navigationParameters = new NavigationParameters();
                 // Account pages opened from help get IsFirstLaunch false, so they act as a later
                 // visit rather than first launch.
                 if (page.ToString().Contains("AccountPage"))
                 {
-                    navigationParametrs = new NavigationParameters()
+                    navigationParameters = new NavigationParameters()
                     {
                         { "IsFirstLaunch", false }
                     };
                 }
 
-                navigationService.NavigateAsync(namePage, navigationParametrs);
+                navigationService.NavigateAsync(namePage, navigationParameters);
             }
             catch (Exception e)
             {
