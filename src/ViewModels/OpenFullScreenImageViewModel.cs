@@ -38,10 +38,10 @@ namespace CaltaNia.ViewModels
         {
             try
             {
-                var imageSSS = parameters.GetValue<ImageSource>("Image");
-                if (imageSSS != null)
+                var image = parameters.GetValue<ImageSource>("Image");
+                if (image != null)
                 {
-                    ImageS = imageSSS;
+                    ImageS = image;
                 }
                 else
                 {
@@ -61,9 +61,9 @@ namespace CaltaNia.ViewModels
 
         DelegateCommand closeDialogCommand;
 
-        public DelegateCommand CloseDialogCommandCommand => closeDialogCommand ?? (closeDialogCommand = new DelegateCommand(OnCloseDialogCommandCommand));
+        public DelegateCommand CloseDialogCommand => closeDialogCommand ?? (closeDialogCommand = new DelegateCommand(OnCloseDialogCommand));
 
-        private void OnCloseDialogCommandCommand()
+        private void OnCloseDialogCommand()
         {
             RequestClose.Invoke(null);
         }

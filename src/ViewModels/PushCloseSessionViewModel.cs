@@ -16,7 +16,7 @@ namespace CaltaNia.ViewModels
     /// </summary>
     public class PushCloseSessionViewModel : ViewModelBase, IDialogAware
     {
-        private DelegateCommand buyTicketCommand;
+        private DelegateCommand closeSessionCommand;
         private PayloadData payloadData;
         private readonly INavigationService navigationService;
         private IApiService apiService;
@@ -48,14 +48,14 @@ namespace CaltaNia.ViewModels
             });
         }
 
-        public DelegateCommand BuyTicketCommand =>
-            buyTicketCommand ?? (buyTicketCommand = new DelegateCommand(OnBuyTicketCommand));
+        public DelegateCommand CloseSessionCommand =>
+            closeSessionCommand ?? (closeSessionCommand = new DelegateCommand(OnCloseSessionCommand));
 
         /// <summary>
         /// Async void: an exception is recorded and the dialog stays open, so the user can try
         /// again or close it.
         /// </summary>
-        private async void OnBuyTicketCommand()
+        private async void OnCloseSessionCommand()
         {
             IsBusy = true;
             try

@@ -17,7 +17,7 @@ namespace CaltaNia.ViewModels
     /// </summary>
     public class PushImageViewModel : ViewModelBase, IDialogAware
     {
-        private DelegateCommand buyTicketCommand;
+        private DelegateCommand openLinkCommand;
         private PayloadData payloadData;
         private readonly INavigationService navigationService;
         private IApiService apiService;
@@ -53,10 +53,10 @@ namespace CaltaNia.ViewModels
             });
         }
 
-        public DelegateCommand BuyTicketCommand =>
-            buyTicketCommand ?? (buyTicketCommand = new DelegateCommand(OnBuyTicketCommand));
+        public DelegateCommand OpenLinkCommand =>
+            openLinkCommand ?? (openLinkCommand = new DelegateCommand(OnOpenLinkCommand));
 
-        private async void OnBuyTicketCommand()
+        private async void OnOpenLinkCommand()
         {
             IsBusy = true;
             try
