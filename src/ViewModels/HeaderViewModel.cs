@@ -61,7 +61,7 @@ namespace CaltaNia.ViewModels
         /// Assumes the main page is bound to TabbedViewModel; otherwise the cast gives null and the
         /// call throws. Tab 6 is the account tab.
         /// </summary>
-        private void OnOpenUserAccountCommand(object webSite)
+        private void OnOpenUserAccountCommand(object parameter)
         {
             (Prism.PrismApplicationBase.Current.MainPage.BindingContext as TabbedViewModel).ShowTabCommand.Execute(6);
         }

@@ -156,8 +156,8 @@ namespace CaltaNia.ViewModels
                 {
                     // The month totals are summed over every transaction before grouping, so they
                     // do not depend on how items fall into receipts.
-                    AccrualText = data.Sum(q => Convert.ToDecimal(DeclinationValueHelper.StrToDecimal(q.AccruedPoints)));
-                    RedemptionText = data.Sum(q => Convert.ToDecimal(DeclinationValueHelper.StrToDecimal(q.RedeemedPoints)));
+                    AccrualText = data.Sum(q => DeclinationValueHelper.StrToDecimal(q.AccruedPoints));
+                    RedemptionText = data.Sum(q => DeclinationValueHelper.StrToDecimal(q.RedeemedPoints));
                     // Items that share a ParentOrderNum form one receipt. An item with no parent
                     // is keyed by its own TransactionId, so it stands alone unless some other item
                     // names that id as its parent.

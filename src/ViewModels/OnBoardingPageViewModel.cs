@@ -109,10 +109,10 @@ namespace CaltaNia.ViewModels
             {
                 // The false argument is passed through as is; on failure the existing slides are
                 // kept.
-                var promotion = await apiService.PromotionService().GetStartContent(false);
-                if (promotion.Success)
+                var response = await apiService.PromotionService().GetStartContent(false);
+                if (response.Success)
                 {
-                    SizeListFromIndicatorView = promotion.Data;
+                    SizeListFromIndicatorView = response.Data;
                 }
                 // Raised even when the request fails, so the view rebinds to whatever list is
                 // current.
@@ -178,16 +178,16 @@ namespace CaltaNia.ViewModels
         {
             try
             {
-                VisibleCardIndexChangingEventArgs cast = (VisibleCardIndexChangingEventArgs)currentView;
-                if (cast == null)
+                VisibleCardIndexChangingEventArgs args = (VisibleCardIndexChangingEventArgs)currentView;
+                if (args == null)
                 {
                     return;
                 }
 
                 // Cancelling when there is no new card keeps the current card visible.
-                if (cast.NewCard == null)
+                if (args.NewCard == null)
                 {
-                    cast.Cancel = true;
+                    args.Cancel = true;
                 }
             }
             catch (System.Exception ex)

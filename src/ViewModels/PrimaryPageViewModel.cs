@@ -26,7 +26,7 @@ namespace CaltaNia.ViewModels
     public class PrimaryPageViewModel : ViewModelBase
     {
         private bool isVisibleMoreButton;
-        DelegateCommand mergeCommand;
+        DelegateCommand openHistoryCommand;
         DelegateCommand<object> openAdvantages;
         DelegateCommand blockCardCommand;
         private readonly INavigationService navigationService;
@@ -131,17 +131,17 @@ namespace CaltaNia.ViewModels
         {
             get
             {
-                string color = ClientInfo?.Tier;
-                if (color is not null)
+                string tier = ClientInfo?.Tier;
+                if (tier is not null)
                 {
                     // Tier names are matched by substring without regard to case. Any tier that
                     // matches neither name gets the third colour, and a missing tier gets the
                     // first colour.
-                    if (color.ToLower().Contains("сер"))
+                    if (tier.ToLower().Contains("сер"))
                     {
                         return "#8F8F8F";
                     }
-                    if (color.ToLower().Contains("зол"))
+                    if (tier.ToLower().Contains("зол"))
                     {
                         return "#f3b15e";
                     }
@@ -412,12 +412,12 @@ namespace CaltaNia.ViewModels
             finally { if (result?.Parameters?.ContainsKey("Success") != true) this.IsBusy = false; }
         }
 
-        public DelegateCommand MergeCommand =>
-            mergeCommand ?? (mergeCommand = new DelegateCommand(OnMergeCommand));
+        public DelegateCommand OpenHistoryCommand =>
+            openHistoryCommand ?? (openHistoryCommand = new DelegateCommand(OnOpenHistoryCommand));
 
 
 
-        private async void OnMergeCommand()
+        private async void OnOpenHistoryCommand()
         {
             navigationService.NavigateAsync("HistoryTransaction");
             return;
@@ -461,9 +461,9 @@ namespace CaltaNia.ViewModels
         }
 
         public DelegateCommand ChangeFlipStateCommand =>
-                    changeFlipState ?? (changeFlipState = new DelegateCommand(OnFlipSteteChanged));
+                    changeFlipState ?? (changeFlipState = new DelegateCommand(OnFlipStateChanged));
 
-        private void OnFlipSteteChanged()
+        private void OnFlipStateChanged()
         {
             this.CurrentFlipState = this.CurrentFlipState == FlipState.Front ? FlipState.Back : FlipState.Front;
         }

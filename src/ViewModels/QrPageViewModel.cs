@@ -58,10 +58,10 @@ namespace CaltaNia.ViewModels
             IsVisibleErrorMessage = false;
             try
             {
-                var quqrCodeResponse = await ApiService.ClientService().GetClientQrCode();
-                if (quqrCodeResponse.Success)
+                var qrCodeResponse = await ApiService.ClientService().GetClientQrCode();
+                if (qrCodeResponse.Success)
                 {
-                    QrValue = quqrCodeResponse.Data;
+                    QrValue = qrCodeResponse.Data;
                 }
                 else
                 {
@@ -95,12 +95,12 @@ namespace CaltaNia.ViewModels
                 var barCode = barcodeView as ZXingBarcodeImageView;
                 // Fades to 30% opacity for 250 ms while loading, then returns to full opacity.
                 await barCode.FadeTo(0.3, 250);
-                var quqrCodeResponse = await ApiService.ClientService().GetClientQrCode();
-                if (quqrCodeResponse.Success)
+                var qrCodeResponse = await ApiService.ClientService().GetClientQrCode();
+                if (qrCodeResponse.Success)
                 {
                     // Sets only the view; QrValue keeps its old code, so a later rebind can show
                     // the stale value.
-                    barCode.BarcodeValue = quqrCodeResponse.Data;
+                    barCode.BarcodeValue = qrCodeResponse.Data;
                 }
                 else
                 {

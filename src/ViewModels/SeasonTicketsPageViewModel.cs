@@ -123,15 +123,15 @@ namespace CaltaNia.ViewModels
                 // Goes up two levels from the last tapped button to its Grid and takes the first
                 // button in the second column; this relies on the tab layout in the XAML. A null
                 // currentButton or a different layout throws, and the exception is recorded.
-                Button ss = (((currentButton.Parent.Parent as Grid).Children[1] as StackLayout).Children[0] as Button);
-                if (ss == null)
+                Button myListButton = (((currentButton.Parent.Parent as Grid).Children[1] as StackLayout).Children[0] as Button);
+                if (myListButton == null)
                 {
                     // Reached when the cast gives null; the last tapped tab is re-applied instead.
                     if (currentButton != null)
                         OnButtonClicked(currentButton);
                     return;
                 }
-                OnButtonClicked(ss);
+                OnButtonClicked(myListButton);
             }
             catch (Exception ex)
             {
@@ -141,7 +141,7 @@ namespace CaltaNia.ViewModels
 
         public DelegateCommand<object> OpenBuyTicketPageCommand => _openBuyTicketPageCommand ?? (_openBuyTicketPageCommand = new DelegateCommand<object>(OnOpenBuyTicketPageCommand));
         public DelegateCommand<object> ButtonCommand => _buttonCommand ?? (_buttonCommand = new DelegateCommand<object>(OnButtonClicked));
-        public DelegateCommand RefreshViewCommand => _refreshViewCommand ?? (_refreshViewCommand = new DelegateCommand(OnCommand));
+        public DelegateCommand RefreshViewCommand => _refreshViewCommand ?? (_refreshViewCommand = new DelegateCommand(OnRefreshViewCommand));
         public DelegateCommand<object> ItemAppearingCommand => _itemAppearingCommand ?? (_itemAppearingCommand = new DelegateCommand<object>(OnItemAppearingCommand));
         private void OnItemAppearingCommand(object obj)
         {
@@ -250,7 +250,7 @@ namespace CaltaNia.ViewModels
             
         }
 
-        private async void OnCommand()
+        private async void OnRefreshViewCommand()
         {
             
              // The tab is re-applied once the refreshed list has arrived.
@@ -273,11 +273,11 @@ namespace CaltaNia.ViewModels
             IsUpdateContent = true;
             try
             {               
-                var q = await _apiService.PromotionService().GetSubscription(refresh);
+                var response = await _apiService.PromotionService().GetSubscription(refresh);
                 
                 // On a failed response the previous list is kept.
-                if (q.Success)
-                    AllListSubscription = q.Data;                
+                if (response.Success)
+                    AllListSubscription = response.Data;                
 
                 return;
             }

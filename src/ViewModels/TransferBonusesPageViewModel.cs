@@ -160,8 +160,8 @@ namespace CaltaNia.ViewModels
                         // The confirm step is hidden before the request, so a second press during
                         // the call takes the first-step branch instead of sending twice.
                         IsVisibleTwoStep = false;
-                        var numberBonus = new PointTransferRequest() { CardNum = Constants.TatCharityCard, Points = Bonuses.ToString() };
-                        var response = await apiService.ClientService().PointTransfer(numberBonus);
+                        var transferRequest = new PointTransferRequest() { CardNum = Constants.TatCharityCard, Points = Bonuses.ToString() };
+                        var response = await apiService.ClientService().PointTransfer(transferRequest);
 
                         if (response.Success)
                         {

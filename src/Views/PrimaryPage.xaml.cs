@@ -126,7 +126,7 @@ namespace CaltaNia.Views
 			return (Color)Application.Current.Resources[key];
 		}
 
-        public async Task FadeTOPage()
+        public async Task FadeToPage()
         {
             
         }

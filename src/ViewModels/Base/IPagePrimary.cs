@@ -7,6 +7,6 @@ namespace CaltaNia.ViewModels.Base
     /// </summary>
     public interface IPagePrimary
     {
-        Task FadeTOPage();
+        Task FadeToPage();
     }
 }
