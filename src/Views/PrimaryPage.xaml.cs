@@ -36,9 +36,9 @@ namespace CaltaNia.Views
             var discountItemSelector = (DiscountItemTemplateSelector)Resources["DiscountItemTemplateSelector"];
             discountItemSelector.BoldElement = new DataTemplate(LoadCheckedElementTemplate);
             discountItemSelector.LightElement = new DataTemplate(LoadElementTemplate);
-            discountItemSelector.LastElement = new DataTemplate(new al { parentValues = new object[] { this } }.LoadDataTemplate);
+            discountItemSelector.LastElement = new DataTemplate(new LastElementTemplateLoader { parentValues = new object[] { this } }.LoadDataTemplate);
             ((DiscountTemplateSelector)Resources["DiscountTemplateSelector"]).BasicTemplate = CreateDiscountGroupTemplate();
-            BindableLayout.SetItemTemplate(SubscriptionList, new DataTemplate(LoadDataTemplate));
+            BindableLayout.SetItemTemplate(SubscriptionList, new DataTemplate(LoadSubscriptionTemplate));
             // Both back views are listed before the first is moved onto the front face, so the
             // list keeps them after the back grid's children change.
             FlipList.Add((Flipper.BackView as Grid).Children.ElementAt(0));
@@ -371,7 +371,7 @@ namespace CaltaNia.Views
         /// Builds one subscription card in code, equivalent to an item DataTemplate; every binding
         /// path resolves against the plan object set as the border's BindingContext.
         /// </summary>
-        private object LoadDataTemplate()
+        private object LoadSubscriptionTemplate()
         {
             var template = new SfBorder();
             // A StyleId set here is kept; only an unset one gets the default name.
@@ -731,7 +731,7 @@ namespace CaltaNia.Views
 		/// <summary>
 		/// Loads the data template.
 		/// </summary>
-		private sealed partial class al
+		private sealed partial class LastElementTemplateLoader
 		{
 			internal object[] parentValues;
 

@@ -501,7 +501,7 @@ namespace CaltaNia.Views
             return Application.Current.Resources[key];
         }
 
-  private object LoadDataTemplate()
+  private object LoadNotPurchasedTemplate()
   {
    var priceCaptionLabel = new Label()
    {
@@ -636,7 +636,7 @@ namespace CaltaNia.Views
 
             internal object LoadDataTemplate()
             {
-                return root.LoadDataTemplate();
+                return root.LoadNotPurchasedTemplate();
             }
         }
 

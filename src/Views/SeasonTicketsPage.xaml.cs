@@ -516,12 +516,12 @@ namespace CaltaNia.Views
         /// </summary>
         private object LoadSubscriptionTemplate()
         {
-            var loader = new az();
+            var loader = new SubscriptionTemplateLoader();
             loader.parentValues = new object[] { ((DelayedView)Content).Content, this };
             return loader.LoadDataTemplate();
         }
 
-        private sealed partial class az
+        private sealed partial class SubscriptionTemplateLoader
         {
             internal object[] parentValues;
 
