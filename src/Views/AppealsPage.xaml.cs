@@ -22,7 +22,7 @@ namespace CaltaNia.Views
             InitializeComponent();
             BindableLayout.SetItemTemplate(RequestList, new DataTemplate(CreateAppealItem));
             BindableLayout.SetItemTemplate(AttachmentList, new DataTemplate(LoadImageItemTemplate));
-            GasStationComboBox.ItemTemplate = new DataTemplate(LoadAppealItemTemplate);
+            GasStationComboBox.ItemTemplate = new DataTemplate(LoadGasStationItemTemplate);
         }
 
         private void ImageButton_OnClicked(object sender, EventArgs e)
@@ -48,8 +48,8 @@ namespace CaltaNia.Views
                 // expanding and collapsing.
                 if (e.PropertyName == "IsExpanded")
                 {
-                    var x = (sender as Xamarin.CommunityToolkit.UI.Views.Expander).Parent as SfBorder;
-                    var item = x.BindingContext as Models.ServiceRequest;
+                    var border = (sender as Xamarin.CommunityToolkit.UI.Views.Expander).Parent as SfBorder;
+                    var item = border.BindingContext as Models.ServiceRequest;
                     if (item != null && item.AttachmentFlg == "Y")
                     {
                         var vm = BindingContext as AppealsPageViewModel;
@@ -57,7 +57,7 @@ namespace CaltaNia.Views
                         var itemObj = await vm.OnGetAttachments(item);
                         // Swapping the border's binding context to the returned item lets the
                         // expanded content show the loaded attachments.
-                        x.BindingContext = itemObj;
+                        border.BindingContext = itemObj;
                         (BindingContext as AppealsPageViewModel).IsBusy = false;
                         (sender as Xamarin.CommunityToolkit.UI.Views.Expander).ForceUpdateSize();
                     }
@@ -71,55 +71,55 @@ namespace CaltaNia.Views
         }
 
     /// <summary>
-    /// Builds one appeal row: bold name, wrapped address, then a faint divider, stacked in three
+    /// Builds one station row: bold name, wrapped address, then a faint divider, stacked in three
     /// grid rows.
     /// </summary>
-    private object LoadAppealItemTemplate ( )
+    private object LoadGasStationItemTemplate ( )
       {
-      Label label1 = new Label ( );
-      Label label2 = new Label ( );
-      BoxView boxView1 = new BoxView ( );
-      Grid grid1 = new Grid ( );
-      grid1.SetValue(global::Xamarin.Forms.View.MarginProperty, new global::Xamarin.Forms.Thickness(0, 5));
-      grid1.SetValue(global::Xamarin.Forms.Layout.PaddingProperty, new global::Xamarin.Forms.Thickness(10, 0));
-      grid1.SetValue(global::Xamarin.Forms.VisualElement.BackgroundColorProperty, global::Xamarin.Forms.Color.Transparent);
-      grid1.SetValue(global::Xamarin.Forms.Grid.ColumnSpacingProperty, 10d);
-      grid1.SetValue(global::Xamarin.Forms.VisualElement.HeightRequestProperty, 40d);
+      Label nameLabel = new Label ( );
+      Label addressLabel = new Label ( );
+      BoxView divider = new BoxView ( );
+      Grid grid = new Grid ( );
+      grid.SetValue(global::Xamarin.Forms.View.MarginProperty, new global::Xamarin.Forms.Thickness(0, 5));
+      grid.SetValue(global::Xamarin.Forms.Layout.PaddingProperty, new global::Xamarin.Forms.Thickness(10, 0));
+      grid.SetValue(global::Xamarin.Forms.VisualElement.BackgroundColorProperty, global::Xamarin.Forms.Color.Transparent);
+      grid.SetValue(global::Xamarin.Forms.Grid.ColumnSpacingProperty, 10d);
+      grid.SetValue(global::Xamarin.Forms.VisualElement.HeightRequestProperty, 40d);
       // The name and address rows split the remaining height equally, and the Auto row takes only
       // the divider's height, so the 40-unit row height is shared by all three.
-      grid1.SetValue(global::Xamarin.Forms.Grid.RowDefinitionsProperty, new global::Xamarin.Forms.RowDefinitionCollectionTypeConverter().ConvertFromInvariantString("*,*,Auto"));
+      grid.SetValue(global::Xamarin.Forms.Grid.RowDefinitionsProperty, new global::Xamarin.Forms.RowDefinitionCollectionTypeConverter().ConvertFromInvariantString("*,*,Auto"));
 
-      label1.SetValue(Grid.RowProperty, (Int32)0);
+      nameLabel.SetValue(Grid.RowProperty, 0);
       // Dynamic resource, so the font follows a later change to the resource dictionaries; colors
       // below are read once when the row is built.
-      label1.SetDynamicResource(Label.FontFamilyProperty, "Roboto-Bold");
-      label1.SetValue(Label.FontSizeProperty, new global::Xamarin.Forms.FontSizeConverter().ConvertFromInvariantString("14"));
-      label1.SetValue(Label.HorizontalTextAlignmentProperty, new global::Xamarin.Forms.TextAlignmentConverter().ConvertFromInvariantString("Start"));
-      label1.SetBinding(Label.TextProperty, "Name");
+      nameLabel.SetDynamicResource(Label.FontFamilyProperty, "Roboto-Bold");
+      nameLabel.SetValue(Label.FontSizeProperty, new global::Xamarin.Forms.FontSizeConverter().ConvertFromInvariantString("14"));
+      nameLabel.SetValue(Label.HorizontalTextAlignmentProperty, new global::Xamarin.Forms.TextAlignmentConverter().ConvertFromInvariantString("Start"));
+      nameLabel.SetBinding(Label.TextProperty, "Name");
       // The cast throws if the key resolves to something other than a Color.
-      label1.TextColor = (global::Xamarin.Forms.Color)FindStaticResource( "Gray-700" );
-      label1.SetValue(Label.VerticalTextAlignmentProperty, new global::Xamarin.Forms.TextAlignmentConverter().ConvertFromInvariantString("Center"));
-      grid1.Children.Add(label1);
+      nameLabel.TextColor = (global::Xamarin.Forms.Color)FindStaticResource( "Gray-700" );
+      nameLabel.SetValue(Label.VerticalTextAlignmentProperty, new global::Xamarin.Forms.TextAlignmentConverter().ConvertFromInvariantString("Center"));
+      grid.Children.Add(nameLabel);
 
-      label2.SetValue(Grid.RowProperty, (Int32)1);
-      label2.SetDynamicResource(Label.FontFamilyProperty, "Roboto-Regular");
-      label2.SetValue(Label.FontSizeProperty, new global::Xamarin.Forms.FontSizeConverter().ConvertFromInvariantString("14"));
-      label2.SetValue(Label.HorizontalTextAlignmentProperty, new global::Xamarin.Forms.TextAlignmentConverter().ConvertFromInvariantString("Start"));
+      addressLabel.SetValue(Grid.RowProperty, 1);
+      addressLabel.SetDynamicResource(Label.FontFamilyProperty, "Roboto-Regular");
+      addressLabel.SetValue(Label.FontSizeProperty, new global::Xamarin.Forms.FontSizeConverter().ConvertFromInvariantString("14"));
+      addressLabel.SetValue(Label.HorizontalTextAlignmentProperty, new global::Xamarin.Forms.TextAlignmentConverter().ConvertFromInvariantString("Start"));
       // Wrapped addresses still share the fixed row height, so long text can be clipped.
-      label2.SetValue(Label.LineBreakModeProperty, LineBreakMode.WordWrap);
-      label2.SetBinding(Label.TextProperty, "Address");
-      label2.TextColor = (global::Xamarin.Forms.Color)FindStaticResource( "Gray-700" );
-      label2.SetValue(Label.VerticalTextAlignmentProperty, new global::Xamarin.Forms.TextAlignmentConverter().ConvertFromInvariantString("Center"));
-      grid1.Children.Add(label2);
+      addressLabel.SetValue(Label.LineBreakModeProperty, LineBreakMode.WordWrap);
+      addressLabel.SetBinding(Label.TextProperty, "Address");
+      addressLabel.TextColor = (global::Xamarin.Forms.Color)FindStaticResource( "Gray-700" );
+      addressLabel.SetValue(Label.VerticalTextAlignmentProperty, new global::Xamarin.Forms.TextAlignmentConverter().ConvertFromInvariantString("Center"));
+      grid.Children.Add(addressLabel);
 
-      boxView1.SetValue(Grid.RowProperty, (Int32)2);
-      boxView1.SetValue(View.MarginProperty, new global::Xamarin.Forms.Thickness(0,5,0,0));
-      boxView1.BackgroundColor = (global::Xamarin.Forms.Color)FindStaticResource( "Blue" );
-      boxView1.SetValue(VisualElement.HeightRequestProperty, 1d);
+      divider.SetValue(Grid.RowProperty, 2);
+      divider.SetValue(View.MarginProperty, new global::Xamarin.Forms.Thickness(0,5,0,0));
+      divider.BackgroundColor = (global::Xamarin.Forms.Color)FindStaticResource( "Blue" );
+      divider.SetValue(VisualElement.HeightRequestProperty, 1d);
       // Opacity 0.1 turns the blue line into a faint separator.
-      boxView1.SetValue(View.OpacityProperty, 0.1d);
-      grid1.Children.Add(boxView1);
-      return grid1;
+      divider.SetValue(View.OpacityProperty, 0.1d);
+      grid.Children.Add(divider);
+      return grid;
       }
 
     private object FindStaticResource ( string key )

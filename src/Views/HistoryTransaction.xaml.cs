@@ -25,12 +25,12 @@ namespace CaltaNia.Views
         /// </summary>
         void ImageButton_OnClicked(object sender, EventArgs e)
         {
-            var s = (sender as ImageButton).BindingContext as OrderContent;
+            var order = (sender as ImageButton).BindingContext as OrderContent;
             // Skips the tap when the row isn't an OrderContent or the page isn't bound to
             // HistoryTransactionViewModel.
-            if (s != null && BindingContext is HistoryTransactionViewModel vm)
+            if (order != null && BindingContext is HistoryTransactionViewModel vm)
             {
-                vm.GoToMap.Execute(s.GasStationId);
+                vm.GoToMap.Execute(order.GasStationId);
             }
         }
 

@@ -64,29 +64,29 @@ namespace CaltaNia.Views
                     // the trigger.
                     try
                     {
-                        var image1 = ((q as ImageButton2).Children[0] as Image);
-                        var label1 = ((q as ImageButton2).Children[1] as Label);
+                        var image = ((q as ImageButton2).Children[0] as Image);
+                        var label = ((q as ImageButton2).Children[1] as Label);
                         // The icon turns green by watching the label: when the label's TextColor
                         // equals the Green resource, the image swaps to a green-tinted copy of its
                         // own SVG.
-                        var trigger1 = new DataTrigger(typeof(Image));
-                        trigger1.Binding = new Binding
+                        var greenTrigger = new DataTrigger(typeof(Image));
+                        greenTrigger.Binding = new Binding
                         {
-                            Source = label1,
+                            Source = label,
                             Path = "TextColor",
                         };
-                        trigger1.Value = (Color)Prism.PrismApplicationBase.Current.Resources.GetValue<Color>("Green");
+                        greenTrigger.Value = Prism.PrismApplicationBase.Current.Resources.GetValue<Color>("Green");
 
                         // Rebuilds the same SVG resource tinted with Green; this needs the image
                         // source to already be an SvgImageSource.
-                        var icon3 = SvgImageSource.FromSvgResource((image1.Source as SvgImageSource).Source.ToString(), (Color)Prism.PrismApplicationBase.Current.Resources.GetValue<Color>("Green"));
-                        trigger1.Setters.Add(new Setter
+                        var greenIcon = SvgImageSource.FromSvgResource((image.Source as SvgImageSource).Source.ToString(), Prism.PrismApplicationBase.Current.Resources.GetValue<Color>("Green"));
+                        greenTrigger.Setters.Add(new Setter
                         {
                             Property = Image.SourceProperty,
-                            Value = (icon3)
+                            Value = greenIcon
                         });
 
-                        image1.Triggers.Add(trigger1);
+                        image.Triggers.Add(greenTrigger);
                     }
                     catch
                     {
